@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Calvinix
+{
+    public class IWebViewCustom : WebView
+    {
+    }
+}

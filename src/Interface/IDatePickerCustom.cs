@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Calvinix.Interface
+{
+    /// <summary>
+    /// Empty subclass, so platform renderers can target this date picker.
+    /// </summary>
+    public class IDatePickerCustom : DatePicker
+    {
+        public IDatePickerCustom()
+        {
+        }
+    }
+}

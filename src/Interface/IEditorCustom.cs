@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Calvinix.Interface
+{
+    /// <summary>
+    /// Empty subclass, so platform renderers can target this editor.
+    /// </summary>
+    public class IEditorCustom : Editor
+    {
+        public IEditorCustom()
+        {
+        }
+    }
+}
