@@ -1,5 +1,4 @@
 using Calvinix.Interface;
-using CalviNix.DataTableModel;
 using Com.OneSignal;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;

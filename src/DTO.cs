@@ -288,4 +288,75 @@ namespace Calvinix
         public List<Datum> data { get; set; }
     }
 
+    //-----------------------------------------------
+
+    public class tkValue
+    {
+        public string error { get; set; }
+        public string msg { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class dZone
+    {
+        public string error { get; set; }
+        public string msg { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class CreateZonaApp
+    {
+        public string error { get; set; }
+        public string msg { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class Group
+    {
+        public string name { get; set; }
+    }
+
+    public class GetGroupList
+    {
+        public List<Group> Group { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class Tonos
+    {
+        public string deviceID { get; set; }
+        public string string_tonos { get; set; }
+    }
+
+    public class TonosData
+    {
+        public string error { get; set; }
+        public List<Tonos> Tonos { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class reset_password
+    {
+        public string email { get; set; }
+    }
+
+    //-----------------------------------------------
+
+    public class ListAccountData
+    {
+        public string deviceDesc { get; set; }
+        public string deviceID { get; set; }
+        public string install { get; set; }
+        public string expired { get; set; }
+        public string simphoneNumber { get; set; }
+        public string Number { get; set; }
+        public Xamarin.Forms.Color expiredColor { get; set; }
+        public int typeProcess { get; set; }
+    }
+
 }

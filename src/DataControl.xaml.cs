@@ -1,5 +1,3 @@
-using Calvinix.Clases.Model.CrearGeozona;
-using Calvinix.Clases.Model.Historial;
 using Calvinix.Interface;
 using Calvinix.View.Geozonas;
 using System;

@@ -27,3 +27,19 @@ namespace Calvinix
        
     }
 }
+
+namespace Calvinix
+{
+    /// <summary>
+    /// The events that the map loaded for the events page.
+    /// </summary>
+    public class EventDetails
+    {
+        public static System.Collections.Generic.List<EventDetailsModel> EDM = new System.Collections.Generic.List<EventDetailsModel>();
+    }
+
+    public class EventDetailsViewModel
+    {
+        public System.Collections.Generic.List<EventDetailsModel> ListEventDetail { get { return EventDetails.EDM; } }
+    }
+}

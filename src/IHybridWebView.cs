@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 namespace Calvinix
 {
-  public class IHybridWebView : View
+  public class IHybridWebView : Xamarin.Forms.View
     {
         Action<string> action;
 

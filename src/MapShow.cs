@@ -56,14 +56,14 @@ namespace Calvinix
         public static string radius;
         public static string lat1, lon1, geozoneID,idkey;
         public static bool isRefresh;
-        public static XamarinBuilder OneSignal;
+        public static XamarinBuilder OneSignal = LocalNotify.notifi;
         public static string control_km { get; set; }
         public static string control_manteminiento { get; set; }
         public static string vehiculos_notificacion { get; set; }
         public static string vehiculos_7 { get; set; }
         public static string vehiculos_30 { get; set; }
         public static string valida_opt { get; set; }
-        public static IConnectivity connect;
+        public static IConnectivity connect = Plugin.Connectivity.CrossConnectivity.Current;
         public IEnumerable<ConnectionType> ConnectionTypes { get; set; }
 
         /// <summary>
@@ -92,13 +92,14 @@ namespace Calvinix
             TimePickerTemporal.Items.Add("12 Horas");
             // Chat lists are rebuilt from local storage before any server fetch, so badges show
             // even when offline.
-            chargedAsync();
+            chargedDataNotifi();
             constant.mapCharged = state;
 
             int id = 0;
 
             getPermissions();
             chargedDataNotifi();
+            module_release();
 
             Actualizar.IsEnabled = false;
             if (id != 0)
@@ -687,6 +688,127 @@ namespace Calvinix
                     }
                 }
                 
+            }
+        }
+
+        /// <summary>
+        /// Loads the web map into webView, as ReportView does.
+        /// </summary>
+        private void LoadMapAsync()
+        {
+            HtmlWebViewSource htmlSource = new HtmlWebViewSource();
+            htmlSource.BaseUrl = DependencyService.Get<IBaseUrl>().Get();
+            System.IO.Stream stream = typeof(MapShow).Assembly.GetManifestResourceStream("Calvinix.webview.html");
+            using (var reader = new System.IO.StreamReader(stream))
+            {
+                htmlSource.Html = reader.ReadToEnd();
+            }
+            webView.Source = htmlSource;
+        }
+
+        /// <summary>
+        /// The account's vehicles, which the settings, reports and geozone pickers read.
+        /// </summary>
+        private async void postVehicle()
+        {
+            RestClient client = new RestClient();
+            RootObject vehicles = await client.postVehicle<RootObject>(constant.userID, constant.accountID, constant.pass, constant.token);
+            if (vehicles != null && vehicles.DeviceList != null)
+            {
+                DeviceList = vehicles.DeviceList;
+                constant.DeviceList = vehicles.DeviceList;
+                loadmapconsult();
+            }
+        }
+
+        /// <summary>
+        /// Puts each vehicle's last event on the map and hands the same events to the events page.
+        /// </summary>
+        private async void loadmapconsult()
+        {
+            RestClient client = new RestClient();
+            Consult_event consult = await client.getGroupEvent<Consult_event>(constant.userID, constant.accountID, constant.pass, constant.token);
+            if (consult == null || consult.DeviceList == null)
+            {
+                return;
+            }
+            consultEvent = consult.DeviceList;
+            List<EventDetailsModel> events = new List<EventDetailsModel>();
+            webView.Eval("delMarker()");
+            for (int i = 0; i < consult.DeviceList.Count; i++)
+            {
+                if (consult.DeviceList[i].EventData == null || consult.DeviceList[i].EventData.Count == 0)
+                {
+                    continue;
+                }
+                EventData last = consult.DeviceList[i].EventData[consult.DeviceList[i].EventData.Count - 1];
+                lat = View.Reportes.ReportView.JsValue(last.GPSPoint_lat);
+                lon = View.Reportes.ReportView.JsValue(last.GPSPoint_lon);
+                heading = string.IsNullOrEmpty(last.Heading) ? "0" : View.Reportes.ReportView.JsValue(last.Heading);
+                webView.Eval(string.Format("addmarker({0},{1},{0},{1},{2},{3},{4},{5},{6},{7},{8},{9})", lat, lon,
+                    View.Reportes.ReportView.JsString(consult.DeviceList[i].Device_desc), View.Reportes.ReportView.JsValue(last.Speed),
+                    View.Reportes.ReportView.JsString(last.StatusCode_desc), View.Reportes.ReportView.JsString(last.Address),
+                    View.Reportes.ReportView.JsString(last.Timestamp_date + " " + last.Timestamp_time), View.Reportes.ReportView.JsString(last.GPSPoint),
+                    heading, events.Count + 1));
+                events.Add(new EventDetailsModel
+                {
+                    Device = consult.DeviceList[i].Device_desc,
+                    StatusCode_desc = last.StatusCode_desc,
+                    Timestamp_date = last.Timestamp_date,
+                    Timestamp_time = last.Timestamp_time,
+                    GPSPoint = last.GPSPoint,
+                    GPSPoint_lat = last.GPSPoint_lat,
+                    GPSPoint_lon = last.GPSPoint_lon,
+                    Speed = last.Speed,
+                    Heading = last.Heading,
+                    Heading_desc = last.Heading_desc,
+                    Altitude = last.Altitude,
+                    Odometer = last.Odometer,
+                    Address = last.Address,
+                    VehicleBatteryVolts = last.VehicleBatteryVolts,
+                    Index = (events.Count + 1).ToString()
+                });
+            }
+            if (events.Count > 0)
+            {
+                webView.Eval(string.Format("centerMap({0},{1})", lat, lon));
+                webView.Eval("show()");
+            }
+            EventDetails.EDM = events;
+            constant.Title_Vehicle = "TODOS";
+        }
+
+        private void Actualizar_Clicked(object sender, EventArgs e)
+        {
+            ShowMessage("Actualizando...");
+            loadmapconsult();
+        }
+
+        private void ShowMessage(string message)
+        {
+            DependencyService.Get<IMessage>().ShortAlert(message);
+        }
+
+        /// <summary>
+        /// Offline: the map gives way to the message.
+        /// </summary>
+        private void iHaveConnect()
+        {
+            Actualizar.IsEnabled = false;
+            webView.IsVisible = false;
+            MessageAlert.IsVisible = true;
+        }
+
+        /// <summary>
+        /// The user's ACL, as config.getPermissions reads it.
+        /// </summary>
+        private async void getPermissions()
+        {
+            RestClient client = new RestClient();
+            AclUser respose = await client.getAclUser<AclUser>(constant.accountID, constant.userID);
+            if (respose != null && respose.Acl != null)
+            {
+                AclList = respose.Acl;
             }
         }
     }

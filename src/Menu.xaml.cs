@@ -133,7 +133,7 @@ namespace Calvinix
         /// ItemTapped clears the selection after every tap so the same entry can be chosen twice in
         /// a row.
         /// </summary>
-        public void ListMenu_ItemTapped(object sender, SelectedItemChangedEventArgs e)
+        public void ListMenu_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             ListMenu.SelectedItem = null;
         }

@@ -9,7 +9,6 @@ using CalviNix.Model;
 using Xamarin.Forms;
 using Plugin.Vibrate.Abstractions;
 using Xamarin.Forms.Xaml;
-using Calvinix.Utils;
 using Plugin.Connectivity.Abstractions;
 using Plugin.Connectivity;
 

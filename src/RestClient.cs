@@ -1,5 +1,3 @@
-using Calvinix.Models;
-using Calvinix.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

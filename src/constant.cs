@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Calvinix;
-using MenuList.Model;
 using Xamarin.Forms;
 
 namespace Calvinix

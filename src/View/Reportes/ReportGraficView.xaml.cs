@@ -174,9 +174,4 @@ namespace Calvinix.View.Reportes
         }
     }
 
-   public class listDay
-    {
-        public string day { get; set; }
-        public List<EventData> data { get; set; }
-    }   
 }

@@ -1,8 +1,4 @@
 using Calvinix.Interface;
-using Calvinix.Models.GetJSONdeserialized;
-using Calvinix.View.Detalles;
-using Calvinix.View.Notificaciones;
-using Calvinix.View.Rutas;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
@@ -13,7 +9,6 @@ using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
-using Calvinix.View.Eventos;
 
 namespace Calvinix.View.Reportes
 {
@@ -687,7 +682,7 @@ namespace Calvinix.View.Reportes
             }
         }
 
-        private static string JsString(string value)
+        internal static string JsString(string value)
         {
             var sb = new System.Text.StringBuilder("\"");
             foreach (char c in value ?? string.Empty)
@@ -708,7 +703,7 @@ namespace Calvinix.View.Reportes
             return sb.Append('"').ToString();
         }
 
-        private static string JsValue(string value)
+        internal static string JsValue(string value)
         {
             if (value != null && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
             {
