@@ -7,8 +7,7 @@ PORT="${PORT:-5180}"
 dotnet build Calvinix.slnx
 dotnet stubs/server/bin/Debug/net10.0/TrackingServer.dll --urls "http://127.0.0.1:$PORT" &
 SERVER=$!
-# The server's Main does not end on SIGTERM, so it is killed outright after a second.
-trap 'kill $SERVER 2>/dev/null; sleep 1; kill -9 $SERVER 2>/dev/null' EXIT
+trap 'kill $SERVER 2>/dev/null' EXIT
 for i in $(seq 1 100); do
   (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null && break
   sleep 0.2

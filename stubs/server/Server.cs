@@ -30,10 +30,7 @@ namespace TrackingServer
             int i = Array.IndexOf(args, "--urls");
             var server = Start(i >= 0 && i + 1 < args.Length ? args[i + 1] : "http://127.0.0.1:5180");
             Console.WriteLine("Tracking server listening on " + server.Url);
-            var done = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
-            done.Wait();
-            server.Stop();
+            server.app.WaitForShutdown();
         }
 
         // Starts listening on url ("http://127.0.0.1:0" picks a free port) and returns at once.
