@@ -54,8 +54,8 @@ namespace Calvinix
 
         /// <summary>
         /// The loaders are not awaited, so they run concurrently and fill the pickers in whatever
-        /// order their responses arrive. The order of entries in item_options (and so the meaning
-        /// of its indexes) depends on whether GetGroupID or LoadDevices finishes first.
+        /// order their responses arrive; "Grupo" is inserted first so that item_options keeps the
+        /// indexes Asignacion_Selected reads (Grupo, Todos, Vehiculo).
         /// </summary>
         public DataControl()
         {
@@ -224,7 +224,7 @@ namespace Calvinix
         }
 
         /// <summary>
-        /// Adds "Grupo" to the assignment picker and fills item_group in server order, so a group's
+        /// Puts "Grupo" first in the assignment picker and fills item_group in server order, so a group's
         /// index matches its position in response.Group.
         /// </summary>
         public async Task GetGroupID()
@@ -241,7 +241,7 @@ namespace Calvinix
                     if (listGroup.Count > 0)
                     {
                         item_options.IsVisible = true;
-                        item_options.Items.Add("Grupo");
+                        item_options.Items.Insert(0, "Grupo");
                         hasGroup = true;
 
                         for (int i = 0; i < listGroup.Count; i++)

@@ -176,7 +176,8 @@ namespace TrackingServer
             Post("/ARF/getDeviceListGroup.php", f =>
             {
                 var u = st.UserOf(F(f, "accountID"), F(f, "userID"));
-                return u == null ? Results.NotFound() : Ok(new { Group = st.groups.Select(g => new { g.name }) });
+                // A user bound to a group assigns only to that group (valueGroupID): no other groups are offered.
+                return u == null ? Results.NotFound() : Ok(new { Group = st.groups.Where(g => u.group == "").Select(g => new { g.name }) });
             });
             Post("/ARF/valueGroupID.php", f => Text(st.UserOf(F(f, "accountID"), F(f, "userID"))?.group ?? ""));
 
