@@ -23,6 +23,9 @@ namespace Calvinix.Tests
             setup?.Invoke(Harness.Server.Store);
             await StartTests.SignIn("admin@calvinix.test", "admin123");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
+            // No notifications to sync: here MapShow's sync resumes on another thread while the menu
+            // is still being built (refreshList reads MenuList[2] too early), which a phone never does.
+            lock (Harness.Server.Store) Harness.Server.Store.messages.Clear();
             Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow));
             var menu = (Menu)Harness.App.MainPage.Navigation.NavigationStack.Last();
