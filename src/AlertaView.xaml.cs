@@ -11,9 +11,8 @@ namespace Calvinix
     {
 
         /// <summary>
-        /// Static, so rows survive across instances of this page; OnAppearing only appends, so each
-        /// appearance adds the vehicles again unless updateNoti has cleared the list after the
-        /// server accepted.
+        /// Static, so rows survive across instances of this page; OnAppearing empties it before
+        /// adding the signed-in user's vehicles.
         /// </summary>
         public static List<dataNumberShow> data = new List<dataNumberShow>();
         public static List<string> imeis { get; set; }
@@ -36,6 +35,7 @@ namespace Calvinix
             {
                 activity.IsEnabled = true;
                 activity.IsRunning = true;
+                AlertaView.data.Clear();
                 RestClient client = new RestClient();
                 numberChange getImeis = await client.getNumber<numberChange>(constant.accountID,constant.userID);
                 if (getImeis != null && getImeis.number != null)
