@@ -204,8 +204,11 @@ namespace Calvinix
             await Navigation.PushAsync(new Sesiones());
         }
 
-        private void Procesar_Clicked(object sender, EventArgs e)
+        async private void Procesar_Clicked(object sender, EventArgs e)
         {
+            // A request only: the renewal is sent to be attended, no payment is taken here.
+            var r = await new RestClient().Actions_Renovaciones<delKey>(constant.accountID, constant.userID, procesar.Text + " " + TimePicker.SelectedItem + ", " + total.Text, Vehiclelabel.Text);
+            await DisplayAlert("", r != null ? "Su solicitud fue enviada, nos comunicaremos con usted." : "Ocurrio un error de conexión, intente nuevamente", "OK");
         }
 
         private void Cancel_Clicked(object sender, EventArgs e)
