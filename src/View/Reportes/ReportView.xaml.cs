@@ -120,6 +120,7 @@ namespace Calvinix.View.Reportes
                     tableName = listDevice[index_selected].TableName;
                     vehicleSelect = listDevice[index_selected].Device;
                     VehicleSelectDescr = listDevice[index_selected].Device_desc;
+                    type_reporte = false;
                     if (tableName.Equals("D") || tableName.Equals("C"))
                     {
                         type_reporte = true;
@@ -158,6 +159,7 @@ namespace Calvinix.View.Reportes
                     tableName = listDevice[index_selected].TableName;
                     vehicleSelect = listDevice[index_selected].Device;
                     VehicleSelectDescr = listDevice[index_selected].Device_desc;
+                    type_reporte = false;
                     if (tableName.Equals("D") || tableName.Equals("C"))
                     {
                         type_reporte = true;
@@ -178,7 +180,6 @@ namespace Calvinix.View.Reportes
                 }
                 else
                 {
-                    type_reporte = false;
                     response = await DisplayActionSheet("Tipor de reporte", "Cancelar", null, "Reporte de eventos"
                   , "Reporte por velocidad", "Kilometros recorridos", "Motor encendido/apagado", "Grafica de combustible");
                 }
@@ -240,7 +241,6 @@ namespace Calvinix.View.Reportes
                 }
                 else
                 {
-                    type_reporte = false;
                     response = await DisplayActionSheet("Tipor de reporte", "Cancelar", null, "Reporte de eventos"
                    , "Reporte por velocidad", "Kilometros recorridos", "Motor encendido/apagado", "Grafica de combustible");
                 }
@@ -301,7 +301,7 @@ namespace Calvinix.View.Reportes
             else if (e.NewDate > hastaPicker.Date)
             {
                 await DisplayAlert("Alerta", "La fecha seleccionada no puede ser mayor hasta la fecha final seleccionada", "Ok");
-                desdePciker.Date = DateTime.Now;
+                desdePciker.Date = hastaPicker.Date;
                 desdePciker.Focus();
             }
         }
@@ -352,6 +352,9 @@ namespace Calvinix.View.Reportes
                    if (dataEvent != null && dataEvent.Count > 0)
                    {
                        List<EventData> listentEvent = new List<EventData>();
+                       webView.Eval("delMarker()");
+                       webView.Eval("delLineGroup()");
+                       webView.Eval("delPoint()");
 
 
                        //Seteamos el view de tipo de eventos
