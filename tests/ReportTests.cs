@@ -23,6 +23,8 @@ namespace Calvinix.Tests
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
             Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow && constant.DeviceList != null));
+            // The notification sync started with the map ends before the test goes on.
+            Assert.True(await Host.WaitFor(() => !Host.Find<ActivityIndicator>(Host.CurrentPage, "await_notify").IsVisible));
             var menu = (Menu)Harness.App.MainPage.Navigation.NavigationStack.Last();
             Host.Find<ListView>(menu, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Reportes");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is ReportView));
