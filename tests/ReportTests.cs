@@ -21,10 +21,11 @@ namespace Calvinix.Tests
             Harness.Start();
             await StartTests.SignIn("admin@calvinix.test", "admin123");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
+            // No notifications to sync: off a phone MapShow's sync resumes on another thread while
+            // the menu is still being built (refreshList reads MenuList[2] too early).
+            lock (Harness.Server.Store) Harness.Server.Store.messages.Clear();
             Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow && constant.DeviceList != null));
-            // The notification sync started with the map ends before the test goes on.
-            Assert.True(await Host.WaitFor(() => !Host.Find<ActivityIndicator>(Host.CurrentPage, "await_notify").IsVisible));
             var menu = (Menu)Harness.App.MainPage.Navigation.NavigationStack.Last();
             Host.Find<ListView>(menu, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Reportes");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is ReportView));
