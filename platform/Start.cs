@@ -24,9 +24,12 @@ namespace Calvinix.Platform
             Plugin.Settings.CrossSettings.Folder = dataFolder;
             if (!string.IsNullOrEmpty(server))
                 RestClient.client = new HttpClient(new ToServer(server));
-            var app = new App();
-            Host.Run(app);
-            return app;
+            return Host.OnMain(() =>
+            {
+                var app = new App();
+                Host.Run(app);
+                return app;
+            });
         }
     }
 

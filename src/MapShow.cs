@@ -597,7 +597,7 @@ namespace Calvinix
                                         cnn.InsertMessageListNotify(dataList);
 
                                         
-                                        if (notification.message[i].vehiculo.Equals(constant.MessageView))
+                                        if (constant.getDeviceDescription(notification.message[i].vehiculo).Equals(constant.MessageView))
                                         {
                                             MessageListNotify.MessageList.Insert(0, new MessageViewModel
                                             {
@@ -774,7 +774,9 @@ namespace Calvinix
                 webView.Eval(string.Format("centerMap({0},{1})", lat, lon));
                 webView.Eval("show()");
             }
-            EventDetails.EDM = events;
+            // Filled in place: the events page bound this same list when it was built.
+            EventDetails.EDM.Clear();
+            EventDetails.EDM.AddRange(events);
             constant.Title_Vehicle = "TODOS";
         }
 

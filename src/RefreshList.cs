@@ -376,7 +376,7 @@ namespace Calvinix
             }
             if (type == 5)
             {
-                return "Exceso de velodiad";
+                return "Exceso de velocidad";
             }
             if (type == 6)
             {

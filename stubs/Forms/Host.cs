@@ -1,7 +1,7 @@
 // Stand-in for the Xamarin.Forms Android platform, which no one serves for this machine; no renderer.
 // The host: installs the platform services, follows which page is on screen (main page,
 // navigation stacks, flyout detail, modals, popups), sends Appearing/Disappearing as the
-// renderers would, and gives tests a few ways to act like a user.
+// renderers would, and gives tests a few ways to act like a user (on the main thread, MainThread.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,13 +89,19 @@ namespace Xamarin.Forms.Host
                 PopupNavigation.PopAsync(false).Wait();
         }
 
+        // Runs what a test does on the main thread, as the platform would (taps, typing, a push).
+        public static void OnMain(Action action) => MainThread.Run(() => { action(); return 0; });
+
+        public static T OnMain<T>(Func<T> f) => MainThread.Run(f);
+
+        // The condition is checked on the main thread, between the app's own steps.
         public static async Task<bool> WaitFor(Func<bool> condition, int ms = 10000)
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(ms);
             while (true)
             {
                 bool ok;
-                try { ok = condition(); }
+                try { ok = MainThread.Run(condition, Math.Max(1, (int)(end - DateTime.UtcNow).TotalMilliseconds)); }
                 catch (Exception) { ok = false; }
                 if (ok) return true;
                 if (DateTime.UtcNow > end) return false;
@@ -111,13 +117,13 @@ namespace Xamarin.Forms.Host
 
         public static T Find<T>(Element root, string name) => root.FindByName<T>(name);
 
-        public static void Tap(View view)
+        public static void Tap(View view) => OnMain(() =>
         {
             foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                 tap.SendTapped(view);
-        }
+        });
 
-        public static void Click(Button button) => ((IButtonController)button).SendClicked();
+        public static void Click(Button button) => OnMain(() => ((IButtonController)button).SendClicked());
 
         static List<Page> VisibleChain()
         {

@@ -20,12 +20,12 @@ namespace Xamarin.Forms.Host
         static readonly HttpClient http = new HttpClient();
         static readonly List<Timer> timers = new List<Timer>();
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => !MainThread.IsMain;
         public string RuntimePlatform => Device.Android;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        // No UI thread here: the action runs on the caller's thread.
-        public void BeginInvokeOnMainThread(Action action) => action();
+        // As on Android, the action is queued for the main thread, even when called there.
+        public void BeginInvokeOnMainThread(Action action) => MainThread.Post(action);
 
         public Ticker CreateTicker() => new NoAnimationTicker();
 
@@ -65,21 +65,23 @@ namespace Xamarin.Forms.Host
         public IIsolatedStorageFile GetUserStoreForApplication() =>
             new FolderStore(Path.Combine(Path.GetTempPath(), "xamarin-forms-store"));
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
+        // Device.OpenUri starts the same view intent as Browser.OpenAsync: it lands in Browser.Opened.
+        public void OpenUriAction(Uri uri) => Xamarin.Essentials.Browser.OpenAsync(uri);
 
         public void QuitApplication() => Console.WriteLine("[quit]");
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest();
 
-        // Runs the callback every interval until it returns false (or until Host.StopTimers).
+        // Runs the callback on the main thread every interval until it returns false (or until
+        // Host.StopTimers).
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
             timer = new Timer(_ =>
             {
                 bool again;
-                try { again = callback(); }
+                try { again = MainThread.Run(callback); }
                 catch (Exception e) { Console.WriteLine("[timer] " + e); again = false; }
                 lock (timers)
                 {
