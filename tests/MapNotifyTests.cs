@@ -119,7 +119,8 @@ namespace Calvinix.Tests
             Assert.Equal(3, Badge("ListNotiTable", "Auto 03"));
             Assert.Equal("Red", ListMenuItem.MenuList[2].color);
 
-            // A new message and its push: only it is fetched and stored.
+            // A new message and its push: only it is fetched and stored. (The push goes to the builder
+            // the map page took at its first use: on a phone each run starts with fresh statics.)
             await Host.WaitFor(() => Store.Now() > Messages()[0].creationTime);
             lock (Store) Store.AddMessage("860000000000001", "Camion 01: Motor encendido en Puerto");
             MapShow.OneSignal.RaiseNotificationReceived(new Com.OneSignal.Abstractions.OSNotification());
