@@ -151,7 +151,7 @@ namespace Calvinix
                         {
                             off.IsChecked = true;
                         }
-                        if (myconfig[i].Contains("cmdFrontera"))
+                        if (myconfig[i].Contains("cmdfrontera"))
                         {
                             cmd_frontera.IsChecked = true;
                         }
@@ -246,7 +246,7 @@ namespace Calvinix
                         {
                             off.IsChecked = true;
                         }
-                        if (myconfig[i].Contains("cmdFrontera"))
+                        if (myconfig[i].Contains("cmdfrontera"))
                         {
                             cmd_frontera.IsChecked = true;
                         }
@@ -309,9 +309,7 @@ namespace Calvinix
                         {
                             sonido_salida.IsChecked = true;
                         }
-                        // The per-vehicle response uses "poder" for power loss. The group load in
-                        // valida_tonos_group uses "cortado" for the same box.
-                        if (myconfig[i].Contains("poder"))
+                        if (myconfig[i].Contains("cortado"))
                         {
                             sonido_poder.IsChecked = true;
                         }
@@ -385,7 +383,7 @@ namespace Calvinix
                         {
                             sonido_salida.IsChecked = true;
                         }
-                        if (myconfig[i].Contains("poder"))
+                        if (myconfig[i].Contains("cortado"))
                         {
                             sonido_poder.IsChecked = true;
                         }
@@ -452,8 +450,7 @@ namespace Calvinix
                                 {
                                     sonido_salida.IsChecked = true;
                                 }
-                                // Group data uses "cortado" for the power sound, unlike the
-                                // "poder" key in the per-device response.
+                                // "cortado" is the power sound, as setTonos writes it.
                                 if (myconfig[j].Contains("cortado"))
                                 {
                                     sonido_poder.IsChecked = true;

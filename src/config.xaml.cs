@@ -117,6 +117,11 @@ namespace Calvinix
             Navigation.PushAsync(new SetPIN(SwitchPIN.IsToggled));
         }
 
+        private void newPasswordView_Tapped(object sender, EventArgs e)
+        {
+            Navigation.PushAsync(new newPasswordView());
+        }
+
         private void newpassword_Tapped(object sender, EventArgs e)
         {
             // The reset request and its alerts run on the main thread because DisplayAlert must be

@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CalviNix.Model;
+using Xamarin.Forms;
+using Xamarin.Forms.Host;
+using Xunit;
+
+namespace Calvinix.Tests
+{
+    public class SettingsTests : IDisposable
+    {
+        public void Dispose() => Harness.Stop();
+
+        const string Camion = "860000000000001";
+
+        // Signs in, accepts the alert page and selects "Configuración" in the menu.
+        static async Task<config> OpenSettings()
+        {
+            Harness.Start();
+            await StartTests.SignIn("admin@calvinix.test", "admin123");
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
+            OnUi(() => { Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar")); return 0; });
+            return await Select("Configuración");
+        }
+
+        // Selects a menu item once the menu's map is on screen and done loading (as a user waits
+        // for the indicator); gives the settings page when that is shown.
+        static async Task<config> Select(string title)
+        {
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow map && !Get<ActivityIndicator>(map, "await_notify").IsVisible));
+            var menu = (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
+            var list = Host.Find<ListView>(menu.Master, "ListMenu");
+            list.SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == title);
+            list.SelectedItem = null;
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is config));
+            var page = (config)Host.CurrentPage;
+            Assert.True(await Shown(page));
+            return page;
+        }
+
+        // The settings page is on screen and its tones (the admin's include "encendido") have come
+        // from the server, as they do each time it appears.
+        static Task<bool> Shown(config page) =>
+            Host.WaitFor(() => Host.CurrentPage == page && Get<CheckBox>(page, "sonido_on").IsChecked);
+
+        static T Get<T>(Element page, string name) => Host.Find<T>(page, name);
+
+        // The stand-in platform has no UI thread: what the app starts while f builds its pages is
+        // held until f is done, as a phone's UI thread would hold it.
+        static T OnUi<T>(Func<T> f)
+        {
+            var prev = SynchronizationContext.Current;
+            var held = new Held();
+            SynchronizationContext.SetSynchronizationContext(held);
+            try { return f(); }
+            finally { SynchronizationContext.SetSynchronizationContext(prev); held.Release(); }
+        }
+
+        class Held : SynchronizationContext
+        {
+            readonly List<(SendOrPostCallback, object)> queue = new List<(SendOrPostCallback, object)>();
+            bool released;
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (queue) if (!released) { queue.Add((d, state)); return; }
+                ThreadPool.QueueUserWorkItem(_ => d(state));
+            }
+            public void Release()
+            {
+                lock (queue) released = true;
+                foreach (var (d, state) in queue) ThreadPool.QueueUserWorkItem(_ => d(state));
+            }
+        }
+
+        // The app again on the same phone: the page its start chose.
+        static Page Restart() => OnUi(() => ((NavigationPage)Harness.Start(fresh: false).MainPage).RootPage);
+
+        static ConfigTable Conf => Db(db => db.Table<ConfigTable>().First());
+
+        static T Db<T>(Func<SQLite.SQLiteConnection, T> f)
+        {
+            using (var db = new SQLite.SQLiteConnection(Path.Combine(Harness.DataFolder, "CalviNixDB.db3")))
+                return f(db);
+        }
+
+        // The views of a page with the given text (rows and buttons that carry no name).
+        static List<T> WithText<T>(Element e, string text) where T : Xamarin.Forms.View
+        {
+            var found = new List<T>();
+            if (e is T v && ((v as Label)?.Text ?? (v as Button)?.Text) == text) found.Add(v);
+            foreach (Element c in ((IElementController)e).LogicalChildren) found.AddRange(WithText<T>(c, text));
+            return found;
+        }
+
+        // Answers the sheet that tapping the picker label opens.
+        static void Pick(config page, string label, string answer)
+        {
+            Host.Answer(answer);
+            Host.Tap(Get<Label>(page, label));
+        }
+
+        static async Task Alert(string message)
+        {
+            Assert.True(await Host.WaitFor(() => Host.Dialogs.Any(d => d.IsOpen && d.Message == message)), message);
+            Host.Answer(Host.Dialogs.First(d => d.IsOpen).Buttons[0]);
+        }
+
+        [Fact]
+        public async Task Preferences_are_stored_and_shown_again()
+        {
+            var page = await OpenSettings();
+            Pick(page, "picker_ascedesce", "Descendente");
+            Pick(page, "selected_opt", "300");
+            Pick(page, "selected_opt_time", "105 Segundos");
+            Pick(page, "groupPicker", "Tipo de notificacion");
+            Pick(page, "pickerOrderEvent", "Desde el evento mas antiguo");
+            Assert.True(await Host.WaitFor(() => Conf.OrderMode == 1 && ConfigTableModel.orderEventDetail == 0));
+            var c = Conf;
+            Assert.Equal((1, 300, 105), (c.AsceDesce, c.CantEvent, c.SecondsRefresh));
+
+            // The next start (auto-login) builds a new settings page from what was stored.
+            Assert.IsType<AutoLogin>(Restart());
+            page = await Select("Configuración");
+            Assert.Equal(new[] { "Descendente", "300", "105", "Tipo de notificacion", "Desde el evento mas antiguo" },
+                new[] { "picker_ascedesce", "selected_opt", "selected_opt_time", "groupPicker", "pickerOrderEvent" }.Select(n => Get<Label>(page, n).Text));
+        }
+
+        [Fact]
+        public async Task Session_pin_and_fingerprint_switches_choose_the_next_start()
+        {
+            var page = await OpenSettings();
+            Get<Switch>(page, "SwitchSession").IsToggled = false;
+            Assert.Equal("False", Conf.AutoLogin);
+            Get<Switch>(page, "SwitchSession").IsToggled = true;
+            Assert.Equal("True", Conf.AutoLogin);
+
+            // PIN switch: the form takes two equal 4-digit entries.
+            Get<Switch>(page, "SwitchPIN").IsToggled = true;
+            Assert.True(Get<StackLayout>(page, "view_setpin").IsVisible);
+            Get<Entry>(page, "EntryPIN").Text = "4321";
+            Get<Entry>(page, "RepitPIN").Text = "4322";
+            Assert.False(Get<Button>(page, "agregar").IsEnabled);
+            Get<Entry>(page, "RepitPIN").Text = "4321";
+            Host.Click(Get<Button>(page, "agregar"));
+            Assert.Equal(4321, Conf.Pin);
+            Get<Switch>(page, "SwitchFinger").IsToggled = true;
+            Assert.True(await Host.WaitFor(() => ConfigTableModel.SwitchFinger));
+
+            // Fingerprint first; the stand-in sensor accepts the finger and the menu follows.
+            Assert.IsType<FingerPrintView>(Restart());
+            page = await Select("Configuración");
+            Assert.True(Get<Switch>(page, "SwitchPIN").IsToggled && Get<Switch>(page, "SwitchFinger").IsToggled);
+            Get<Switch>(page, "SwitchFinger").IsToggled = false;
+
+            // The "Cambiar PIN" row opens SetPIN, which replaces the PIN.
+            Host.Tap(WithText<Label>(page, "Cambiar PIN").Single());
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is SetPIN));
+            var set = Host.CurrentPage;
+            Get<Entry>(set, "EntryPIN").Text = "5678";
+            Get<Entry>(set, "RepitPIN").Text = "5678";
+            Host.Click(Get<Button>(set, "agregar"));
+            Assert.True(await Shown(page));
+            Assert.Equal(5678, Conf.Pin);
+
+            Assert.IsType<PINLogin>(Restart());
+            OnUi(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "5678");
+            page = await Select("Configuración");
+            Get<Switch>(page, "SwitchPIN").IsToggled = false;
+            Get<Switch>(page, "SwitchSession").IsToggled = false;
+            Assert.IsType<Login>(Restart());
+        }
+
+        [Fact]
+        public async Task Alert_rules_load_from_and_save_to_the_server()
+        {
+            var page = await OpenSettings();
+            string[] boxes = { "Bloqueo_Desbloqueo", "Grua", "Batt", "Geozone", "power_cout", "Notifi", "panico", "EncendidoChange", "velocidad", "off", "cmd_frontera" };
+            Func<string> ticked = () => string.Join(",", boxes.Where(b => Get<CheckBox>(page, b).IsChecked));
+            Pick(page, "pickerVehicle", "Camion 01");
+            Assert.True(await Host.WaitFor(() => ticked() == "Bloqueo_Desbloqueo,panico,EncendidoChange,velocidad,off"));
+            Assert.Equal("90", Get<Entry>(page, "SpeedKM").Text);
+
+            Get<CheckBox>(page, "panico").IsChecked = false;
+            Get<CheckBox>(page, "Grua").IsChecked = true;
+            Host.Answer("Si");
+            Get<CheckBox>(page, "cmd_frontera").IsChecked = true;
+            Get<Entry>(page, "SpeedKM").Text = "";
+            Host.Click(Get<Button>(page, "SaveNotifi"));
+            await Alert("Por favor tiene que agregar la velocidad para control.");
+            Get<Entry>(page, "SpeedKM").Text = "80";
+            Host.Click(Get<Button>(page, "SaveNotifi"));
+            await Alert("Alertas Guardadas.");
+            Assert.Equal("bloqueo(noSMS),grua,engineon(noSMS),overSpeed(80),engineoff(noSMS),cmdfrontera,alarmavibrar,equipovelocidad",
+                Harness.Server.Store.Rules(Camion));
+
+            Pick(page, "pickerVehicle", "Camioneta 02");
+            Assert.True(await Host.WaitFor(() => ticked() == "Grua,Batt,power_cout"));
+            Pick(page, "pickerVehicle", "Camion 01");
+            Assert.True(await Host.WaitFor(() => ticked() == "Bloqueo_Desbloqueo,Grua,EncendidoChange,velocidad,off,cmd_frontera"), ticked());
+            Assert.Equal("80", Get<Entry>(page, "SpeedKM").Text);
+            Host.Answer("Si");
+        }
+
+        [Fact]
+        public async Task Alert_tones_load_save_and_play()
+        {
+            var page = await OpenSettings();
+            string[] boxes = { "sonido_on", "sonido_off", "sonido_grua", "sonido_llegada", "sonido_salida", "sonido_boton", "sonido_velocidad", "sonido_poder" };
+            Func<string> ticked = () => string.Join(",", boxes.Where(b => Get<CheckBox>(page, b).IsChecked));
+            Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "all_vehicles").IsChecked && ticked() == "sonido_on,sonido_off,sonido_llegada,sonido_salida,sonido_boton,sonido_velocidad,sonido_poder"));
+
+            Get<CheckBox>(page, "sonido_boton").IsChecked = false;
+            Get<CheckBox>(page, "sonido_grua").IsChecked = true;
+            Host.Click(WithText<Button>(page, "Guardar tonos").Single());
+            await Alert("Tonos Modificados");
+            var tones = Harness.Server.Store.tones;
+            Assert.Equal("encendido,apagado,grua,llegada,salida,velocidad,cortado", tones.Single(t => t.deviceID == "all").string_tonos);
+
+            // One vehicle: its own tones.
+            Get<CheckBox>(page, "vehicle_specific").IsChecked = true;
+            Assert.False(Get<CheckBox>(page, "all_vehicles").IsChecked);
+            Pick(page, "pickerVehicle1", "Camion 01");
+            Assert.True(await Host.WaitFor(() => ticked() == "sonido_on,sonido_off,sonido_grua,sonido_llegada,sonido_salida,sonido_velocidad,sonido_poder"), ticked());
+            Get<CheckBox>(page, "sonido_on").IsChecked = false;
+            Host.Click(WithText<Button>(page, "Guardar tonos").Single());
+            await Alert("Tonos Modificados");
+            Assert.Equal("apagado,grua,llegada,salida,velocidad,cortado", tones.Single(t => t.deviceID == Camion).string_tonos);
+            Pick(page, "pickerVehicle1", "Camioneta 02");
+            Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "sonido_on").IsChecked));
+            Pick(page, "pickerVehicle1", "Camion 01");
+            Assert.True(await Host.WaitFor(() => ticked() == "sonido_off,sonido_grua,sonido_llegada,sonido_salida,sonido_velocidad,sonido_poder"), ticked());
+
+            // Each preview plays its sound.
+            var player = (Plugin.SimpleAudioPlayer.SimpleAudioPlayerImplementation)Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
+            int played = player.PlayCount;
+            foreach (var b in WithText<Button>(page, "Escuchar")) Host.Click(b);
+            Assert.Equal(played + 8, player.PlayCount);
+            Assert.True(player.LoadedLength > 0);
+            Assert.DoesNotContain(Host.Dialogs, d => d.Message == "ALGO SALIO MAL CON LOS SONIDOS");
+        }
+
+        [Fact]
+        public async Task New_password_row_changes_the_password_on_the_server_and_in_the_stored_login()
+        {
+            var page = await OpenSettings();
+            Host.Tap(WithText<Label>(page, "Nueva contrasena").Single());
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is newPasswordView));
+            var view = Host.CurrentPage;
+            Get<Entry>(view, "OldPassword").Text = "wrong";
+            Get<Entry>(view, "NewPassword").Text = "nueva456";
+            Host.Click(Get<Button>(view, "cambiar"));
+            await Alert("La Contraseña actual no concuerda porfavor verificar.");
+
+            Get<Entry>(view, "OldPassword").Text = "admin123";
+            Get<Entry>(view, "NewPassword").Text = "nueva456";
+            Host.Click(Get<Button>(view, "cambiar"));
+            Assert.True(await Shown(page));
+            Assert.Equal("nueva456", Harness.Server.Store.users.Single(u => u.userID == "admin").password);
+            Assert.Equal("nueva456", Db(db => db.Table<LoginDataTable>().First()).Pass);
+        }
+    }
+}
