@@ -17,40 +17,38 @@ namespace Calvinix.Tests
 
         const string Camion = "860000000000001";
 
-        // Signs in, accepts the alert page and selects "Configuración" in the menu.
+        // Signs in, accepts the alert page and opens the settings.
         static async Task<config> OpenSettings()
         {
             Harness.Start();
             await StartTests.SignIn("admin@calvinix.test", "admin123");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
             OnUi(() => { Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar")); return 0; });
-            return await Select("Configuración");
+            return await Select();
         }
 
-        // Selects a menu item once the menu's map is on screen and done loading (as a user waits
-        // for the indicator); gives the settings page when that is shown.
-        static async Task<config> Select(string title)
+        // Selects "Configuración" once the map is on screen and done loading (as a user waits for its
+        // indicator).
+        static async Task<config> Select()
         {
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow map && !Get<ActivityIndicator>(map, "await_notify").IsVisible));
             var menu = (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
-            var list = Host.Find<ListView>(menu.Master, "ListMenu");
-            list.SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == title);
-            list.SelectedItem = null;
+            Get<ListView>(menu.Master, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Configuración");
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is config));
             var page = (config)Host.CurrentPage;
             Assert.True(await Shown(page));
             return page;
         }
 
-        // The settings page is on screen and its tones (the admin's include "encendido") have come
-        // from the server, as they do each time it appears.
+        // The page is on screen and its tones (the admin's include "encendido") have come from the
+        // server, as they do each time it appears.
         static Task<bool> Shown(config page) =>
             Host.WaitFor(() => Host.CurrentPage == page && Get<CheckBox>(page, "sonido_on").IsChecked);
 
         static T Get<T>(Element page, string name) => Host.Find<T>(page, name);
 
-        // The stand-in platform has no UI thread: what the app starts while f builds its pages is
-        // held until f is done, as a phone's UI thread would hold it.
+        // The stand-in platform has no UI thread: what the app starts while f builds pages is held
+        // until f is done, as a phone's UI thread would hold it.
         static T OnUi<T>(Func<T> f)
         {
             var prev = SynchronizationContext.Current;
@@ -62,17 +60,17 @@ namespace Calvinix.Tests
 
         class Held : SynchronizationContext
         {
-            readonly List<(SendOrPostCallback, object)> queue = new List<(SendOrPostCallback, object)>();
-            bool released;
+            List<(SendOrPostCallback, object)> queue = new List<(SendOrPostCallback, object)>();
             public override void Post(SendOrPostCallback d, object state)
             {
-                lock (queue) if (!released) { queue.Add((d, state)); return; }
+                lock (this) if (queue != null) { queue.Add((d, state)); return; }
                 ThreadPool.QueueUserWorkItem(_ => d(state));
             }
             public void Release()
             {
-                lock (queue) released = true;
-                foreach (var (d, state) in queue) ThreadPool.QueueUserWorkItem(_ => d(state));
+                List<(SendOrPostCallback, object)> q;
+                lock (this) { q = queue; queue = null; }
+                foreach (var (d, state) in q) ThreadPool.QueueUserWorkItem(_ => d(state));
             }
         }
 
@@ -87,7 +85,7 @@ namespace Calvinix.Tests
                 return f(db);
         }
 
-        // The views of a page with the given text (rows and buttons that carry no name).
+        // Views with the given text (rows and buttons that carry no name).
         static List<T> WithText<T>(Element e, string text) where T : Xamarin.Forms.View
         {
             var found = new List<T>();
@@ -119,12 +117,11 @@ namespace Calvinix.Tests
             Pick(page, "groupPicker", "Tipo de notificacion");
             Pick(page, "pickerOrderEvent", "Desde el evento mas antiguo");
             Assert.True(await Host.WaitFor(() => Conf.OrderMode == 1 && ConfigTableModel.orderEventDetail == 0));
-            var c = Conf;
-            Assert.Equal((1, 300, 105), (c.AsceDesce, c.CantEvent, c.SecondsRefresh));
+            Assert.Equal((1, 300, 105), (Conf.AsceDesce, Conf.CantEvent, Conf.SecondsRefresh));
 
             // The next start (auto-login) builds a new settings page from what was stored.
             Assert.IsType<AutoLogin>(Restart());
-            page = await Select("Configuración");
+            page = await Select();
             Assert.Equal(new[] { "Descendente", "300", "105", "Tipo de notificacion", "Desde el evento mas antiguo" },
                 new[] { "picker_ascedesce", "selected_opt", "selected_opt_time", "groupPicker", "pickerOrderEvent" }.Select(n => Get<Label>(page, n).Text));
         }
@@ -152,7 +149,7 @@ namespace Calvinix.Tests
 
             // Fingerprint first; the stand-in sensor accepts the finger and the menu follows.
             Assert.IsType<FingerPrintView>(Restart());
-            page = await Select("Configuración");
+            page = await Select();
             Assert.True(Get<Switch>(page, "SwitchPIN").IsToggled && Get<Switch>(page, "SwitchFinger").IsToggled);
             Get<Switch>(page, "SwitchFinger").IsToggled = false;
 
@@ -168,7 +165,7 @@ namespace Calvinix.Tests
 
             Assert.IsType<PINLogin>(Restart());
             OnUi(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "5678");
-            page = await Select("Configuración");
+            page = await Select();
             Get<Switch>(page, "SwitchPIN").IsToggled = false;
             Get<Switch>(page, "SwitchSession").IsToggled = false;
             Assert.IsType<Login>(Restart());
@@ -202,16 +199,15 @@ namespace Calvinix.Tests
             Pick(page, "pickerVehicle", "Camion 01");
             Assert.True(await Host.WaitFor(() => ticked() == "Bloqueo_Desbloqueo,Grua,EncendidoChange,velocidad,off,cmd_frontera"), ticked());
             Assert.Equal("80", Get<Entry>(page, "SpeedKM").Text);
-            Host.Answer("Si");
         }
 
         [Fact]
         public async Task Alert_tones_load_save_and_play()
         {
             var page = await OpenSettings();
-            string[] boxes = { "sonido_on", "sonido_off", "sonido_grua", "sonido_llegada", "sonido_salida", "sonido_boton", "sonido_velocidad", "sonido_poder" };
-            Func<string> ticked = () => string.Join(",", boxes.Where(b => Get<CheckBox>(page, b).IsChecked));
-            Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "all_vehicles").IsChecked && ticked() == "sonido_on,sonido_off,sonido_llegada,sonido_salida,sonido_boton,sonido_velocidad,sonido_poder"));
+            string[] boxes = { "on", "off", "grua", "llegada", "salida", "boton", "velocidad", "poder" };
+            Func<string> ticked = () => string.Join(",", boxes.Where(b => Get<CheckBox>(page, "sonido_" + b).IsChecked));
+            Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "all_vehicles").IsChecked && ticked() == "on,off,llegada,salida,boton,velocidad,poder"));
 
             Get<CheckBox>(page, "sonido_boton").IsChecked = false;
             Get<CheckBox>(page, "sonido_grua").IsChecked = true;
@@ -224,15 +220,15 @@ namespace Calvinix.Tests
             Get<CheckBox>(page, "vehicle_specific").IsChecked = true;
             Assert.False(Get<CheckBox>(page, "all_vehicles").IsChecked);
             Pick(page, "pickerVehicle1", "Camion 01");
-            Assert.True(await Host.WaitFor(() => ticked() == "sonido_on,sonido_off,sonido_grua,sonido_llegada,sonido_salida,sonido_velocidad,sonido_poder"), ticked());
+            Assert.True(await Host.WaitFor(() => ticked() == "on,off,grua,llegada,salida,velocidad,poder"), ticked());
             Get<CheckBox>(page, "sonido_on").IsChecked = false;
             Host.Click(WithText<Button>(page, "Guardar tonos").Single());
             await Alert("Tonos Modificados");
             Assert.Equal("apagado,grua,llegada,salida,velocidad,cortado", tones.Single(t => t.deviceID == Camion).string_tonos);
-            Pick(page, "pickerVehicle1", "Camioneta 02");
+            Pick(page, "pickerVehicle1", "Camioneta 02"); // follows the "all" tones
             Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "sonido_on").IsChecked));
             Pick(page, "pickerVehicle1", "Camion 01");
-            Assert.True(await Host.WaitFor(() => ticked() == "sonido_off,sonido_grua,sonido_llegada,sonido_salida,sonido_velocidad,sonido_poder"), ticked());
+            Assert.True(await Host.WaitFor(() => ticked() == "off,grua,llegada,salida,velocidad,poder"), ticked());
 
             // Each preview plays its sound.
             var player = (Plugin.SimpleAudioPlayer.SimpleAudioPlayerImplementation)Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current;
@@ -244,7 +240,7 @@ namespace Calvinix.Tests
         }
 
         [Fact]
-        public async Task New_password_row_changes_the_password_on_the_server_and_in_the_stored_login()
+        public async Task New_password_row_changes_it_on_the_server_and_in_the_stored_login()
         {
             var page = await OpenSettings();
             Host.Tap(WithText<Label>(page, "Nueva contrasena").Single());
