@@ -385,7 +385,7 @@ namespace Calvinix.Interface
         public void SetPINConfigTable(int PIN, string accountID)
         {
             // Saving a PIN also turns PIN login on in the same statement.
-            cnn.Execute("UPDATE ConfigTable SET Pin = ?, LoginPin = 'True' WHERE AccountID = ?", PIN.ToString(), accountID);
+            cnn.Execute("UPDATE ConfigTable SET Pin = ?, LoginPin = ? WHERE AccountID = ?", PIN.ToString(), "True", accountID);
 
         }
         public void SetVehicleQueryConfigTable(string last, string accountID)
