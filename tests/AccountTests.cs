@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Calvinix.View;
 using Calvinix.View.CuentaUsuario;
@@ -19,38 +17,12 @@ namespace Calvinix.Tests
     {
         public void Dispose() => Harness.Stop();
 
-        // A main thread as on a phone (the Forms stand-in has none): what the app starts from here
-        // resumes here after its awaits, one piece at a time. Without it the map's notification sync,
-        // started while the menu is being built, repaints the menu before it has its items.
-        sealed class MainThread : SynchronizationContext
-        {
-            readonly BlockingCollection<(SendOrPostCallback, object)> queue = new();
-            public MainThread() => new Thread(() =>
-            {
-                SetSynchronizationContext(this);
-                foreach (var (d, state) in queue.GetConsumingEnumerable()) d(state);
-            }) { IsBackground = true }.Start();
-            public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
-        }
-        static readonly MainThread Main = new MainThread();
-
-        // Signs in, accepts the alert prompt and picks the menu item with this title.
+        // Signs in as admin and opens the menu item with this title.
         static async Task<Page> Open(string title)
         {
             Harness.Start();
-            await StartTests.SignIn("admin@calvinix.test", "admin123");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
-            var aceptar = Host.Find<Button>(Host.CurrentPage, "Aceptar");
-            Main.Post(_ => Host.Click(aceptar), null);
-            Menu menu = null;
-            Assert.True(await Host.WaitFor(() => (menu = ((NavigationPage)Harness.App.MainPage).CurrentPage as Menu) != null
-                && ListMenuItem.MenuList.Any(m => m.MenuTitle == "Salir")));
-            // The first sync of notifications, which repaints the menu, ends before the menu is read.
-            Assert.True(await Host.WaitFor(() => !Host.Find<ActivityIndicator>(ListMenuItem.MenuList[0].Page, "await_notify").IsVisible, 20000));
-            var item = ListMenuItem.MenuList.First(m => m.MenuTitle == title);
-            Host.Find<ListView>(menu.Master, "ListMenu").SelectedItem = item;
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage == item.Page));
-            return item.Page;
+            await StartTests.ToMenu();
+            return await StartTests.Open(title);
         }
 
         // The views of type T under root (logical tree).
@@ -81,12 +53,12 @@ namespace Calvinix.Tests
             Assert.Equal(new[] { Color.Red, Color.Green, Color.Red }, rows.Select(r => r.expiredColor));
             Assert.Equal("F. Vencimiento: Not Valid", rows[2].expired);
 
-            list.SelectedItem = rows[1];
+            Host.OnMain(() => list.SelectedItem = rows[1]);
             Assert.Equal("Extender", Host.Find<Button>(page, "procesar").Text);
-            list.SelectedItem = rows[0];
+            Host.OnMain(() => list.SelectedItem = rows[0]);
             Assert.True(Host.Find<ContentView>(page, "popupPay").IsVisible);
             Assert.Equal("Renovar", Host.Find<Button>(page, "procesar").Text);
-            Host.Find<Picker>(page, "TimePicker").SelectedIndex = 1;
+            Host.OnMain(() => Host.Find<Picker>(page, "TimePicker").SelectedIndex = 1);
             Assert.Equal("Valor final: $90.00", Host.Find<Label>(page, "total").Text);
 
             Host.Click(Host.Find<Button>(page, "procesar"));
@@ -104,7 +76,7 @@ namespace Calvinix.Tests
         public async Task Sessions_are_listed_and_a_deleted_one_leaves_server_and_list()
         {
             var account = await Open("Cuenta");
-            ((IMenuItemController)account.ToolbarItems.Single()).Activate();
+            Host.OnMain(() => ((IMenuItemController)account.ToolbarItems.Single()).Activate());
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is Sesiones));
             var list = Host.Find<ListView>(Host.CurrentPage, "ListSession");
             List<Sesion> rows = null;
@@ -113,7 +85,7 @@ namespace Calvinix.Tests
             Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)
                 .AddSeconds(Harness.Server.Store.sessions.Single(s => s.token == old.Token).timestamp).ToLocalTime().ToString(), old.Timestamp);
 
-            list.SelectedItem = old;
+            Host.OnMain(() => list.SelectedItem = old);
             await Alert("eliminar esta sesion", "SI");
             Assert.True(await Host.WaitFor(() => (list.ItemsSource as List<Sesion>).Count == 1));
             Assert.DoesNotContain(Harness.Server.Store.sessions, s => s.token == old.Token);

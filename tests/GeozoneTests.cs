@@ -12,8 +12,8 @@ namespace Calvinix.Tests
     {
         public void Dispose() => Harness.Stop();
 
-        // Signs in as admin (after setup changes the server's data), accepts the alert and opens
-        // "Herramientas de Control" from the menu; waits for the zone list and the assignment picker.
+        // Signs in as admin (after setup changes the server's data) and opens "Herramientas de
+        // Control" from the menu; waits for the zone list and the assignment picker.
         static async Task<DataControl> Open(int zones = 3, int options = 3, Action<TrackingServer.Store> setup = null)
         {
             // A new app process starts with the page's statics unset.
@@ -21,18 +21,8 @@ namespace Calvinix.Tests
             DataControl.identificador_grupoID = null;
             Harness.Start();
             setup?.Invoke(Harness.Server.Store);
-            await StartTests.SignIn("admin@calvinix.test", "admin123");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
-            // No notifications to sync: here MapShow's sync resumes on another thread while the menu
-            // is still being built (refreshList reads MenuList[2] too early), which a phone never does.
-            lock (Harness.Server.Store) Harness.Server.Store.messages.Clear();
-            Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow));
-            var menu = (Menu)Harness.App.MainPage.Navigation.NavigationStack.Last();
-            Assert.True(await Host.WaitFor(() => ListMenuItem.MenuList.Any(i => i.MenuTitle == "Herramientas de Control")));
-            Find<ListView>(menu.Master, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Herramientas de Control");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is DataControl));
-            var page = (DataControl)Host.CurrentPage;
+            await StartTests.ToMenu();
+            var page = (DataControl)await StartTests.Open("Herramientas de Control");
             Assert.True(await Host.WaitFor(() => Zones(page).Count == zones && Find<Picker>(page, "item_options").Items.Count == options));
             return page;
         }
@@ -60,8 +50,8 @@ namespace Calvinix.Tests
             Host.Click(Child(page, "header_content", 3, 1));
         }
 
-        static void Assign(Page page, string option) =>
-            Find<Picker>(page, "item_options").SelectedIndex = Find<Picker>(page, "item_options").Items.IndexOf(option);
+        static void Assign(Page page, string option) => Host.OnMain(() =>
+            Find<Picker>(page, "item_options").SelectedIndex = Find<Picker>(page, "item_options").Items.IndexOf(option));
 
         static async Task<TrackingServer.Zone> Create(Page page, string id)
         {
@@ -77,7 +67,7 @@ namespace Calvinix.Tests
             var page = await Open();
             var store = Harness.Server.Store;
 
-            Find<ListView>(page, "ListGeozonas").SelectedItem = Zones(page).First(z => z.geozoneID == "puerto");
+            Host.OnMain(() => Find<ListView>(page, "ListGeozonas").SelectedItem = Zones(page).First(z => z.geozoneID == "puerto"));
             Assert.True(await Host.WaitFor(() => Host.Dialogs.Any(d => d.IsOpen && d.Kind == "sheet")));
             Host.Answer("Eliminar");
             await Alert("Geozona eliminada.");
@@ -96,7 +86,7 @@ namespace Calvinix.Tests
             Host.Click(Child(page, "opciones", 3, 2));
             Host.Eval(web, "setPoint(-2.15, -79.9)");
             Assign(page, "Grupo");
-            Find<Picker>(page, "item_group").SelectedIndex = 1;
+            Host.OnMain(() => Find<Picker>(page, "item_group").SelectedIndex = 1);
             Assert.True(await Host.WaitFor(() => DataControl.identificador_grupoID == "Reparto"));
             var zone = await Create(page, "patio");
             Assert.Equal((350, "Reparto", -2.15, -79.9), (zone.radio, zone.identificador, zone.points[0][0], zone.points[0][1]));
@@ -136,7 +126,7 @@ namespace Calvinix.Tests
             Find<CheckBox>(page, "checked_alerta").IsChecked = false;
             Assign(page, "Vehiculo");
             Assert.True(Find<Picker>(page, "item_vehicle").IsVisible);
-            Find<Picker>(page, "item_vehicle").SelectedIndex = 1;
+            Host.OnMain(() => Find<Picker>(page, "item_vehicle").SelectedIndex = 1);
             Assert.True(await Host.WaitFor(() => DataControl.identificador_grupoID == "860000000000002"));
             zone = await Create(page, "camioneta");
             Assert.Equal(("860000000000002", "0"), (zone.identificador, zone.alerta));
@@ -159,7 +149,7 @@ namespace Calvinix.Tests
         {
             var page = await Open(zones: 20, setup: s => s.geozones.AddRange(Enumerable.Range(0, 20).Select(i =>
                 new TrackingServer.Zone { geozoneID = "z" + i, description = "Z" + i, radio = 100, points = new() { new[] { -2.0, -79.0 } } })));
-            Find<ListView>(page, "ListGeozonas").SelectedItem = Zones(page)[0];
+            Host.OnMain(() => Find<ListView>(page, "ListGeozonas").SelectedItem = Zones(page)[0]);
             Assert.True(await Host.WaitFor(() => Host.Dialogs.Any(d => d.IsOpen && d.Kind == "sheet")));
             Host.Answer("Cancelar");
             Assert.True(await Host.WaitFor(() => !Host.Dialogs.Any(d => d.IsOpen)));

@@ -23,21 +23,14 @@ namespace Calvinix.Tests
             Harness.Stop();
         }
 
-        // Signs in, accepts the alerts and waits for the menu with the map as its detail.
-        static async Task<Menu> ToMenu(Action beforeSignIn = null)
+        // Signs in as admin and waits for the menu with the map as its detail.
+        static async Task ToMenu(Action beforeSignIn = null)
         {
             Harness.Start();
             beforeSignIn?.Invoke();
-            await StartTests.SignIn("admin@calvinix.test", "admin123");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
-            Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow));
-            map = (MapShow)Host.CurrentPage;
-            return (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
+            await StartTests.ToMenu();
+            map = (MapShow)ListMenuItem.MenuList[0].Page;
         }
-
-        static void Select(Menu menu, string title) => Host.OnMain(() =>
-            Host.Find<ListView>(menu.Master, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == title));
 
         static List<T> Db<T>(string sql, params object[] args) where T : new()
         {
@@ -132,11 +125,9 @@ namespace Calvinix.Tests
         [Fact]
         public async Task Inbox_opens_a_thread_marks_it_read_offers_its_link_and_deletes_it()
         {
-            var menu = await ToMenu();
+            await ToMenu();
             Assert.True(await Synced());
-            Select(menu, "Notificaciones");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is Notificaciones));
-            var inbox = Host.CurrentPage;
+            var inbox = await StartTests.Open("Notificaciones");
             var threads = Host.Find<ListView>(inbox, "CarNotify");
             Assert.True(threads.IsVisible);
             Host.OnMain(() => threads.SelectedItem = ListaChat.chatlist.First(c => c.TitleChat == "Auto 03"));
@@ -170,9 +161,8 @@ namespace Calvinix.Tests
 
             // Threads per type: the speeding thread, read here and on the server, then deleted.
             StartTests.Sql("UPDATE ConfigTable SET OrderMode = 1");
-            Select(menu, "Mapa");
-            Select(menu, "Notificaciones");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is Notificaciones));
+            await StartTests.Open("Mapa");
+            await StartTests.Open("Notificaciones");
             threads = Host.Find<ListView>(Host.CurrentPage, "CarNotifyTN");
             Assert.True(threads.IsVisible);
             Host.OnMain(() => threads.SelectedItem = ListaChatTN.chatlist.First(c => c.TitleChat == "Exceso de velocidad"));
@@ -191,16 +181,14 @@ namespace Calvinix.Tests
         public async Task Events_page_lists_sorts_filters_and_opens_an_event_and_its_place()
         {
             // Each vehicle's last event, as the map loads them for the events page.
-            var menu = await ToMenu(() =>
+            await ToMenu(() =>
             {
                 Report("1", "Bonton Panico", -2.19, -79.88, 60);
                 Report("2", "Llegada", -2.25, -79.87, 6);
                 Report("3", "Bloqueo", -2.14, -79.86, 0);
             });
             Assert.True(await Host.WaitFor(() => EventDetails.EDM.Count == 3 && EventDetails.EDM[0].StatusCode_desc == "Bonton Panico"));
-            Select(menu, "Eventos");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is EventDetailView));
-            var page = Host.CurrentPage;
+            var page = await StartTests.Open("Eventos");
             Assert.Equal("TODOS", page.Title);
             var list = Host.Find<ListView>(page, "ListViewEvents");
             string Shown() => string.Join(",", ((IEnumerable<EventDetailsModel>)list.ItemsSource).Select(e => e.Device));

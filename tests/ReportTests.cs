@@ -15,21 +15,13 @@ namespace Calvinix.Tests
     {
         public void Dispose() => Harness.Stop();
 
-        // Signs in, accepts the alert page and selects "Reportes" in the menu.
+        // Signs in as admin and opens "Reportes" from the menu once the vehicles are loaded.
         static async Task<ReportView> OpenReports()
         {
             Harness.Start();
-            await StartTests.SignIn("admin@calvinix.test", "admin123");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
-            // No notifications to sync: off a phone MapShow's sync resumes on another thread while
-            // the menu is still being built (refreshList reads MenuList[2] too early).
-            lock (Harness.Server.Store) Harness.Server.Store.messages.Clear();
-            Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow && constant.DeviceList != null));
-            var menu = (Menu)Harness.App.MainPage.Navigation.NavigationStack.Last();
-            Host.Find<ListView>(menu, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Reportes");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is ReportView));
-            return (ReportView)Host.CurrentPage;
+            await StartTests.ToMenu();
+            Assert.True(await Host.WaitFor(() => constant.DeviceList != null));
+            return (ReportView)await StartTests.Open("Reportes");
         }
 
         // Answers the vehicle sheet, then the type sheet (returns the types it offered).
@@ -50,11 +42,14 @@ namespace Calvinix.Tests
             TimeSpan? fromTime = null, TimeSpan? toTime = null, string speed = null)
         {
             Pick(page, vehicle, type);
-            if (speed != null) Host.Find<Entry>(page, "EntrySpeed").Text = speed;
-            Host.Find<DatePicker>(page, "desdePciker").Date = DateTime.Today.AddDays(from);
-            Host.Find<DatePicker>(page, "hastaPicker").Date = DateTime.Today.AddDays(to);
-            Host.Find<TimePicker>(page, "time_desde_Picker").Time = fromTime ?? TimeSpan.Zero;
-            Host.Find<TimePicker>(page, "time_hasta_Picker").Time = toTime ?? new TimeSpan(23, 59, 0);
+            Host.OnMain(() =>
+            {
+                if (speed != null) Host.Find<Entry>(page, "EntrySpeed").Text = speed;
+                Host.Find<DatePicker>(page, "desdePciker").Date = DateTime.Today.AddDays(from);
+                Host.Find<DatePicker>(page, "hastaPicker").Date = DateTime.Today.AddDays(to);
+                Host.Find<TimePicker>(page, "time_desde_Picker").Time = fromTime ?? TimeSpan.Zero;
+                Host.Find<TimePicker>(page, "time_hasta_Picker").Time = toTime ?? new TimeSpan(23, 59, 0);
+            });
             Host.Click(Host.Find<Button>(page, "ReprotGo"));
             Assert.True(await Host.WaitFor(() => !Host.Find<ActivityIndicator>(page, "controlIndicator").IsRunning
                 || Host.CurrentPage is ReportGraficView));
@@ -68,7 +63,7 @@ namespace Calvinix.Tests
         static void ClickPdf(Page page) =>
             Host.Click(All(page).OfType<Button>().First(b => b.Text == "Visualizar PDF"));
 
-        static void Back(Page page) => ((IMenuItemController)page.ToolbarItems[0]).Activate();
+        static void Back(Page page) => Host.OnMain(() => ((IMenuItemController)page.ToolbarItems[0]).Activate());
 
         [Fact]
         public async Task Events_and_speed_reports_fill_the_map_and_list_and_open_the_pdf()
@@ -165,14 +160,14 @@ namespace Calvinix.Tests
             var desde = Host.Find<DatePicker>(page, "desdePciker");
             var hasta = Host.Find<DatePicker>(page, "hastaPicker");
             for (int i = 0; i < 3; i++) Host.Answer("Ok");
-            desde.Date = DateTime.Today.AddDays(1);
+            Host.OnMain(() => desde.Date = DateTime.Today.AddDays(1));
             Assert.True(await Host.WaitFor(() => desde.Date == DateTime.Today));
-            desde.Date = DateTime.Today.AddDays(-6);
-            hasta.Date = DateTime.Today.AddDays(-7);
+            Host.OnMain(() => desde.Date = DateTime.Today.AddDays(-6));
+            Host.OnMain(() => hasta.Date = DateTime.Today.AddDays(-7));
             Assert.True(await Host.WaitFor(() => hasta.Date == DateTime.Today));
-            hasta.Date = DateTime.Today.AddDays(-5);
+            Host.OnMain(() => hasta.Date = DateTime.Today.AddDays(-5));
             // A start after the end goes back to the end, not to today (which is after the end too).
-            desde.Date = DateTime.Today.AddDays(-4);
+            Host.OnMain(() => desde.Date = DateTime.Today.AddDays(-4));
             Assert.True(await Host.WaitFor(() => desde.Date == DateTime.Today.AddDays(-5)));
             Assert.Equal(new[] { "La fecha seleccionada no puede ser mayor a la fecha actual",
                 "La fecha seleccionada no puede ser menor a la fecha de inicio.",

@@ -32,28 +32,6 @@ namespace Calvinix.Tests
         static Xamarin.Forms.View Tappable(Page page, string text) =>
             All(page).OfType<Label>().First(l => l.Text == text);
 
-        // Aceptar on the alert page. On a phone the Menu is built on the UI thread before the
-        // map's first replies are handled (they repaint the menu's third item); this host has no
-        // UI thread, so the server is held until the Menu stands.
-        static void Accept()
-        {
-            lock (Harness.Server.Store) Host.Click(Host.Find<Button>(Top, "Aceptar"));
-        }
-
-        // Signs in and accepts the alert change: the app is on the Menu.
-        static async Task<Menu> ToMenu(string email = "admin@calvinix.test", string pass = "admin123")
-        {
-            await StartTests.SignIn(email, pass);
-            Assert.True(await Host.WaitFor(() => Top is AlertaView));
-            Accept();
-            Assert.True(await Host.WaitFor(() => Top is Menu));
-            var menu = (Menu)Top;
-            // The map fetches the messages and repaints the menu's badge: let it finish.
-            var map = ((NavigationPage)menu.Detail).RootPage;
-            Assert.True(await Host.WaitFor(() => !Host.Find<ActivityIndicator>(map, "await_notify").IsVisible));
-            return menu;
-        }
-
         static ListView MenuList(Menu menu) => Host.Find<ListView>(menu.Master, "ListMenu");
 
         static List<string> Titles(Menu menu) => ((IEnumerable<MenuItem>)MenuList(menu).ItemsSource).Select(i => i.MenuTitle).ToList();
@@ -122,7 +100,7 @@ namespace Calvinix.Tests
             Assert.True(await Host.WaitFor(() => list.ItemsSource != null));
             Assert.Equal(3, ((IEnumerable<dataNumberShow>)list.ItemsSource).Count());
 
-            Accept();
+            Host.Click(Host.Find<Button>(Top, "Aceptar"));
             Assert.True(await Host.WaitFor(() => Top is Menu));
             Assert.Equal("True", Assert.Single(Rows<LoginDataTable>()).IsLogin);
             Assert.True(await Host.WaitFor(() => Harness.Server.Store.AlertsAccepted.Contains("calvinix")));
@@ -144,7 +122,7 @@ namespace Calvinix.Tests
             Assert.Empty(Rows<LoginDataTable>());
             Assert.DoesNotContain(Harness.Server.Store.sessions, s => s.token == token);
 
-            await ToMenu();
+            await StartTests.ToMenu();
             token = Rows<LoginDataTable>()[0].Token;
             Harness.Start(fresh: false);
             Assert.True(await Host.WaitFor(() => Top is Menu));
@@ -162,7 +140,7 @@ namespace Calvinix.Tests
         public async Task Pin_and_fingerprint_open_the_menu_and_a_wrong_pin_or_finger_is_refused()
         {
             Harness.Start();
-            await ToMenu();
+            await StartTests.ToMenu();
             StartTests.Sql("UPDATE ConfigTable SET LoginPin = 'True', Pin = 2468");
             Harness.Start(fresh: false);
             var pin = Assert.IsType<PINLogin>(Top);
@@ -196,12 +174,12 @@ namespace Calvinix.Tests
         public async Task Menu_shows_control_tools_to_the_admin_only_opens_items_and_logs_out()
         {
             Harness.Start();
-            var menu = await ToMenu("user@calvinix.test", "user123");
+            var menu = await StartTests.ToMenu("user@calvinix.test", "user123");
             Assert.True(await Host.WaitFor(() => Titles(menu).Contains("Salir")));
             Assert.DoesNotContain("Herramientas de Control", Titles(menu));
 
             Harness.Start();
-            menu = await ToMenu();
+            menu = await StartTests.ToMenu();
             Assert.True(await Host.WaitFor(() => Titles(menu).Contains("Salir")));
             Assert.Contains("Herramientas de Control", Titles(menu));
 
@@ -210,12 +188,12 @@ namespace Calvinix.Tests
             Assert.Equal("Red", ListMenuItem.MenuList[2].color);
 
             // A tap on a row (as the platform sends it) opens its page and clears the selection.
-            list.NotifyRowTapped(Titles(menu).IndexOf("Eventos"), null);
+            Host.OnMain(() => list.NotifyRowTapped(Titles(menu).IndexOf("Eventos"), null));
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is EventDetailView));
             Assert.Null(list.SelectedItem);
 
             string token = Rows<LoginDataTable>()[0].Token;
-            list.NotifyRowTapped(Titles(menu).IndexOf("Salir"), null);
+            Host.OnMain(() => list.NotifyRowTapped(Titles(menu).IndexOf("Salir"), null));
             Assert.True(await Host.WaitFor(() => Alert("desea salir")));
             Host.Answer("Si");
             Assert.True(await Host.WaitFor(() => Top is Login));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Host;
@@ -19,6 +20,30 @@ namespace Calvinix.Tests
             Host.Find<Entry>(page, "correo_txt").Text = email;
             Host.Find<Entry>(page, "password_txt").Text = password;
             Host.Click(Host.Find<Button>(page, "login_button"));
+        }
+
+        // Signs in, presses Aceptar on the alert page and waits for the Menu: all its items listed
+        // and the map's first sync of notifications (which repaints the menu) done.
+        public static async Task<Menu> ToMenu(string email = "admin@calvinix.test", string password = "admin123")
+        {
+            await SignIn(email, password);
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
+            Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar"));
+            Menu menu = null;
+            Assert.True(await Host.WaitFor(() => (menu = ((NavigationPage)Harness.App.MainPage).CurrentPage as Menu) != null
+                && ListMenuItem.MenuList.Any(i => i.MenuTitle == "Salir")
+                && !Host.Find<ActivityIndicator>(ListMenuItem.MenuList[0].Page, "await_notify").IsVisible, 30000));
+            return menu;
+        }
+
+        // Selects the Menu's item with this title, as a tap does, and waits for its page.
+        public static async Task<Page> Open(string title)
+        {
+            var item = Host.OnMain(() => ListMenuItem.MenuList.First(i => i.MenuTitle == title));
+            var menu = (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
+            Host.OnMain(() => Host.Find<ListView>(menu.Master, "ListMenu").SelectedItem = item);
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage == item.Page));
+            return item.Page;
         }
 
         public static void Sql(string sql)
