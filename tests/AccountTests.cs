@@ -139,7 +139,7 @@ namespace Calvinix.Tests
             Harness.Stop();
 
             var config = await Open("Configuración");
-            Host.Tap(LabelOf(config, "Cambiar contrasena"));
+            Host.Tap(LabelOf(config, "Restablecer contrasena"));
             await Alert("Se ha enviado a su correo: admin@calvinix.test");
             // The page's load of the alert tones ends before the server stops with the test.
             Assert.True(await Host.WaitFor(() => Host.Find<CheckBox>(config, "sonido_velocidad").IsChecked));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using CalviNix.Model;
 using Xamarin.Forms;
@@ -21,9 +20,7 @@ namespace Calvinix.Tests
         static async Task<config> OpenSettings()
         {
             Harness.Start();
-            await StartTests.SignIn("admin@calvinix.test", "admin123");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is AlertaView));
-            OnUi(() => { Host.Click(Host.Find<Button>(Host.CurrentPage, "Aceptar")); return 0; });
+            await StartTests.ToMenu();
             return await Select();
         }
 
@@ -31,11 +28,8 @@ namespace Calvinix.Tests
         // indicator).
         static async Task<config> Select()
         {
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow map && !Get<ActivityIndicator>(map, "await_notify").IsVisible));
-            var menu = (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
-            Get<ListView>(menu.Master, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Configuración");
-            Assert.True(await Host.WaitFor(() => Host.CurrentPage is config));
-            var page = (config)Host.CurrentPage;
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow map && !Get<ActivityIndicator>(map, "await_notify").IsVisible, 30000));
+            var page = (config)await StartTests.Open("Configuración");
             Assert.True(await Shown(page));
             return page;
         }
@@ -47,35 +41,8 @@ namespace Calvinix.Tests
 
         static T Get<T>(Element page, string name) => Host.Find<T>(page, name);
 
-        // The stand-in platform has no UI thread: what the app starts while f builds pages is held
-        // until f is done, as a phone's UI thread would hold it.
-        static T OnUi<T>(Func<T> f)
-        {
-            var prev = SynchronizationContext.Current;
-            var held = new Held();
-            SynchronizationContext.SetSynchronizationContext(held);
-            try { return f(); }
-            finally { SynchronizationContext.SetSynchronizationContext(prev); held.Release(); }
-        }
-
-        class Held : SynchronizationContext
-        {
-            List<(SendOrPostCallback, object)> queue = new List<(SendOrPostCallback, object)>();
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                lock (this) if (queue != null) { queue.Add((d, state)); return; }
-                ThreadPool.QueueUserWorkItem(_ => d(state));
-            }
-            public void Release()
-            {
-                List<(SendOrPostCallback, object)> q;
-                lock (this) { q = queue; queue = null; }
-                foreach (var (d, state) in q) ThreadPool.QueueUserWorkItem(_ => d(state));
-            }
-        }
-
         // The app again on the same phone: the page its start chose.
-        static Page Restart() => OnUi(() => ((NavigationPage)Harness.Start(fresh: false).MainPage).RootPage);
+        static Page Restart() => ((NavigationPage)Harness.Start(fresh: false).MainPage).RootPage;
 
         static ConfigTable Conf => Db(db => db.Table<ConfigTable>().First());
 
@@ -130,44 +97,44 @@ namespace Calvinix.Tests
         public async Task Session_pin_and_fingerprint_switches_choose_the_next_start()
         {
             var page = await OpenSettings();
-            Get<Switch>(page, "SwitchSession").IsToggled = false;
+            Host.OnMain(() => Get<Switch>(page, "SwitchSession").IsToggled = false);
             Assert.Equal("False", Conf.AutoLogin);
-            Get<Switch>(page, "SwitchSession").IsToggled = true;
+            Host.OnMain(() => Get<Switch>(page, "SwitchSession").IsToggled = true);
             Assert.Equal("True", Conf.AutoLogin);
 
             // PIN switch: the form takes two equal 4-digit entries.
-            Get<Switch>(page, "SwitchPIN").IsToggled = true;
+            Host.OnMain(() => Get<Switch>(page, "SwitchPIN").IsToggled = true);
             Assert.True(Get<StackLayout>(page, "view_setpin").IsVisible);
-            Get<Entry>(page, "EntryPIN").Text = "4321";
-            Get<Entry>(page, "RepitPIN").Text = "4322";
+            Host.OnMain(() => Get<Entry>(page, "EntryPIN").Text = "4321");
+            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "4322");
             Assert.False(Get<Button>(page, "agregar").IsEnabled);
-            Get<Entry>(page, "RepitPIN").Text = "4321";
+            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "4321");
             Host.Click(Get<Button>(page, "agregar"));
             Assert.Equal(4321, Conf.Pin);
-            Get<Switch>(page, "SwitchFinger").IsToggled = true;
+            Host.OnMain(() => Get<Switch>(page, "SwitchFinger").IsToggled = true);
             Assert.True(await Host.WaitFor(() => ConfigTableModel.SwitchFinger));
 
             // Fingerprint first; the stand-in sensor accepts the finger and the menu follows.
             Assert.IsType<FingerPrintView>(Restart());
             page = await Select();
             Assert.True(Get<Switch>(page, "SwitchPIN").IsToggled && Get<Switch>(page, "SwitchFinger").IsToggled);
-            Get<Switch>(page, "SwitchFinger").IsToggled = false;
+            Host.OnMain(() => Get<Switch>(page, "SwitchFinger").IsToggled = false);
 
             // The "Cambiar PIN" row opens SetPIN, which replaces the PIN.
             Host.Tap(WithText<Label>(page, "Cambiar PIN").Single());
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is SetPIN));
             var set = Host.CurrentPage;
-            Get<Entry>(set, "EntryPIN").Text = "5678";
-            Get<Entry>(set, "RepitPIN").Text = "5678";
+            Host.OnMain(() => Get<Entry>(set, "EntryPIN").Text = "5678");
+            Host.OnMain(() => Get<Entry>(set, "RepitPIN").Text = "5678");
             Host.Click(Get<Button>(set, "agregar"));
             Assert.True(await Shown(page));
             Assert.Equal(5678, Conf.Pin);
 
             Assert.IsType<PINLogin>(Restart());
-            OnUi(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "5678");
+            Host.OnMain(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "5678");
             page = await Select();
-            Get<Switch>(page, "SwitchPIN").IsToggled = false;
-            Get<Switch>(page, "SwitchSession").IsToggled = false;
+            Host.OnMain(() => Get<Switch>(page, "SwitchPIN").IsToggled = false);
+            Host.OnMain(() => Get<Switch>(page, "SwitchSession").IsToggled = false);
             Assert.IsType<Login>(Restart());
         }
 
@@ -181,14 +148,14 @@ namespace Calvinix.Tests
             Assert.True(await Host.WaitFor(() => ticked() == "Bloqueo_Desbloqueo,panico,EncendidoChange,velocidad,off"));
             Assert.Equal("90", Get<Entry>(page, "SpeedKM").Text);
 
-            Get<CheckBox>(page, "panico").IsChecked = false;
-            Get<CheckBox>(page, "Grua").IsChecked = true;
+            Host.OnMain(() => Get<CheckBox>(page, "panico").IsChecked = false);
+            Host.OnMain(() => Get<CheckBox>(page, "Grua").IsChecked = true);
             Host.Answer("Si");
-            Get<CheckBox>(page, "cmd_frontera").IsChecked = true;
-            Get<Entry>(page, "SpeedKM").Text = "";
+            Host.OnMain(() => Get<CheckBox>(page, "cmd_frontera").IsChecked = true);
+            Host.OnMain(() => Get<Entry>(page, "SpeedKM").Text = "");
             Host.Click(Get<Button>(page, "SaveNotifi"));
             await Alert("Por favor tiene que agregar la velocidad para control.");
-            Get<Entry>(page, "SpeedKM").Text = "80";
+            Host.OnMain(() => Get<Entry>(page, "SpeedKM").Text = "80");
             Host.Click(Get<Button>(page, "SaveNotifi"));
             await Alert("Alertas Guardadas.");
             Assert.Equal("bloqueo(noSMS),grua,engineon(noSMS),overSpeed(80),engineoff(noSMS),cmdfrontera,alarmavibrar,equipovelocidad",
@@ -209,19 +176,19 @@ namespace Calvinix.Tests
             Func<string> ticked = () => string.Join(",", boxes.Where(b => Get<CheckBox>(page, "sonido_" + b).IsChecked));
             Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "all_vehicles").IsChecked && ticked() == "on,off,llegada,salida,boton,velocidad,poder"));
 
-            Get<CheckBox>(page, "sonido_boton").IsChecked = false;
-            Get<CheckBox>(page, "sonido_grua").IsChecked = true;
+            Host.OnMain(() => Get<CheckBox>(page, "sonido_boton").IsChecked = false);
+            Host.OnMain(() => Get<CheckBox>(page, "sonido_grua").IsChecked = true);
             Host.Click(WithText<Button>(page, "Guardar tonos").Single());
             await Alert("Tonos Modificados");
             var tones = Harness.Server.Store.tones;
             Assert.Equal("encendido,apagado,grua,llegada,salida,velocidad,cortado", tones.Single(t => t.deviceID == "all").string_tonos);
 
             // One vehicle: its own tones.
-            Get<CheckBox>(page, "vehicle_specific").IsChecked = true;
+            Host.OnMain(() => Get<CheckBox>(page, "vehicle_specific").IsChecked = true);
             Assert.False(Get<CheckBox>(page, "all_vehicles").IsChecked);
             Pick(page, "pickerVehicle1", "Camion 01");
             Assert.True(await Host.WaitFor(() => ticked() == "on,off,grua,llegada,salida,velocidad,poder"), ticked());
-            Get<CheckBox>(page, "sonido_on").IsChecked = false;
+            Host.OnMain(() => Get<CheckBox>(page, "sonido_on").IsChecked = false);
             Host.Click(WithText<Button>(page, "Guardar tonos").Single());
             await Alert("Tonos Modificados");
             Assert.Equal("apagado,grua,llegada,salida,velocidad,cortado", tones.Single(t => t.deviceID == Camion).string_tonos);
@@ -246,13 +213,13 @@ namespace Calvinix.Tests
             Host.Tap(WithText<Label>(page, "Nueva contrasena").Single());
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is newPasswordView));
             var view = Host.CurrentPage;
-            Get<Entry>(view, "OldPassword").Text = "wrong";
-            Get<Entry>(view, "NewPassword").Text = "nueva456";
+            Host.OnMain(() => Get<Entry>(view, "OldPassword").Text = "wrong");
+            Host.OnMain(() => Get<Entry>(view, "NewPassword").Text = "nueva456");
             Host.Click(Get<Button>(view, "cambiar"));
             await Alert("La Contraseña actual no concuerda porfavor verificar.");
 
-            Get<Entry>(view, "OldPassword").Text = "admin123";
-            Get<Entry>(view, "NewPassword").Text = "nueva456";
+            Host.OnMain(() => Get<Entry>(view, "OldPassword").Text = "admin123");
+            Host.OnMain(() => Get<Entry>(view, "NewPassword").Text = "nueva456");
             Host.Click(Get<Button>(view, "cambiar"));
             Assert.True(await Shown(page));
             Assert.Equal("nueva456", Harness.Server.Store.users.Single(u => u.userID == "admin").password);
