@@ -98,7 +98,6 @@ namespace Calvinix
             int id = 0;
 
             getPermissions();
-            chargedDataNotifi();
             module_release();
 
             Actualizar.IsEnabled = false;

@@ -33,7 +33,7 @@ namespace Xamarin.Forms.Host
             {
                 if (e.PropertyName == WebView.SourceProperty.PropertyName) Load(web);
             };
-            web.EvalRequested += (s, e) => Run(web, e.Script);
+            web.EvalRequested += (s, e) => Evaluate(web, e.Script);
             web.EvaluateJavaScriptRequested += script => Task.FromResult(Evaluate(web, script));
             Load(web);
         }
@@ -60,11 +60,6 @@ namespace Xamarin.Forms.Host
 
         internal static Engine Engine(WebView web) =>
             states.TryGetValue(web, out State s) ? s.Engine : null;
-
-        static void Run(WebView web, string script)
-        {
-            Evaluate(web, script);
-        }
 
         // The value as text: strings as they are, null/undefined as null, objects as JSON.
         internal static string Evaluate(WebView web, string script)
