@@ -25,17 +25,7 @@ namespace Calvinix.Tests
             return await StartTests.Open(title);
         }
 
-        // The views of type T under root (logical tree).
-        static IEnumerable<T> All<T>(Element root) where T : Element
-        {
-            foreach (Element child in ((IElementController)root).LogicalChildren)
-            {
-                if (child is T t) yield return t;
-                foreach (T d in All<T>(child)) yield return d;
-            }
-        }
-
-        static Label LabelOf(Element root, string text) => All<Label>(root).First(l => l.Text == text);
+        static Label LabelOf(Element root, string text) => StartTests.All(root).OfType<Label>().First(l => l.Text == text);
 
         static async Task Alert(string contains, string answer = "OK")
         {
@@ -128,7 +118,7 @@ namespace Calvinix.Tests
             Host.Tap(LabelOf(Host.CurrentPage, "Olvidó su contraseña?"));
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is Pass_reset));
             var popup = Host.CurrentPage;
-            var send = All<Button>(popup).First(b => b.Text == "Enviar");
+            var send = StartTests.All(popup).OfType<Button>().First(b => b.Text == "Enviar");
             Host.Find<Entry>(popup, "correo_txt_reset").Text = " user@calvinix.test ";
             Host.Click(send);
             await Alert("Se ha enviado a su correo: user@calvinix.test");

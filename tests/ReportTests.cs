@@ -57,11 +57,8 @@ namespace Calvinix.Tests
 
         static string Js(ReportView page, string script) => Host.Eval(Host.Find<WebView>(page, "webView"), script);
 
-        static IEnumerable<Element> All(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-
         static void ClickPdf(Page page) =>
-            Host.Click(All(page).OfType<Button>().First(b => b.Text == "Visualizar PDF"));
+            Host.Click(StartTests.All(page).OfType<Button>().First(b => b.Text == "Visualizar PDF"));
 
         static void Back(Page page) => Host.OnMain(() => ((IMenuItemController)page.ToolbarItems[0]).Activate());
 

@@ -53,13 +53,8 @@ namespace Calvinix.Tests
         }
 
         // Views with the given text (rows and buttons that carry no name).
-        static List<T> WithText<T>(Element e, string text) where T : Xamarin.Forms.View
-        {
-            var found = new List<T>();
-            if (e is T v && ((v as Label)?.Text ?? (v as Button)?.Text) == text) found.Add(v);
-            foreach (Element c in ((IElementController)e).LogicalChildren) found.AddRange(WithText<T>(c, text));
-            return found;
-        }
+        static List<T> WithText<T>(Element e, string text) where T : Xamarin.Forms.View =>
+            StartTests.All(e).OfType<T>().Where(v => ((v as Label)?.Text ?? (v as Button)?.Text) == text).ToList();
 
         // Answers the sheet that tapping the picker label opens.
         static void Pick(config page, string label, string answer)

@@ -26,11 +26,8 @@ namespace Calvinix.Tests
 
         static bool Alert(string text) => Host.Dialogs.Any(d => d.IsOpen && (d.Message ?? "").Contains(text));
 
-        static IEnumerable<Element> All(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-
         static Xamarin.Forms.View Tappable(Page page, string text) =>
-            All(page).OfType<Label>().First(l => l.Text == text);
+            StartTests.All(page).OfType<Label>().First(l => l.Text == text);
 
         static ListView MenuList(Menu menu) => Host.Find<ListView>(menu.Master, "ListMenu");
 
@@ -44,7 +41,7 @@ namespace Calvinix.Tests
             var password = Host.Find<Entry>(login, "password_txt");
 
             // The eye shows the password; the two links open their popups.
-            Host.Tap(All(login).OfType<Image>().First(i => i.GestureRecognizers.Count > 0));
+            Host.Tap(StartTests.All(login).OfType<Image>().First(i => i.GestureRecognizers.Count > 0));
             Assert.False(password.IsPassword);
             Host.Tap(Tappable(login, "Olvidó su contraseña?"));
             Assert.True(await Host.WaitFor(() => PopupNavigation.PopupStack.LastOrDefault() is Calvinix.View.Login.Pass_reset));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -45,6 +46,10 @@ namespace Calvinix.Tests
             Assert.True(await Host.WaitFor(() => Host.CurrentPage == item.Page));
             return item.Page;
         }
+
+        // The element and everything under it (logical tree).
+        public static IEnumerable<Element> All(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
 
         public static void Sql(string sql)
         {
