@@ -249,7 +249,7 @@ namespace Calvinix
 
                     if (data != null && data.Count > 0)
                     {
-                        if (PINCode.Text.Equals(data[0].Pin.ToString()))
+                        if (PINCode.Text.Equals(data[0].Pin.ToString("D4")))
                         {
                             Entrar();
                         }

@@ -100,12 +100,17 @@ namespace Calvinix.Tests
             // PIN switch: the form takes two equal 4-digit entries.
             Host.OnMain(() => Get<Switch>(page, "SwitchPIN").IsToggled = true);
             Assert.True(Get<StackLayout>(page, "view_setpin").IsVisible);
-            Host.OnMain(() => Get<Entry>(page, "EntryPIN").Text = "4321");
-            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "4322");
+            Host.OnMain(() => Get<Entry>(page, "EntryPIN").Text = "0852");
+            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "0853");
             Assert.False(Get<Button>(page, "agregar").IsEnabled);
-            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "4321");
+            Host.OnMain(() => Get<Entry>(page, "RepitPIN").Text = "0852");
             Host.Click(Get<Button>(page, "agregar"));
-            Assert.Equal(4321, Conf.Pin);
+            Assert.Equal(852, Conf.Pin);
+
+            // A PIN that starts with 0 opens the app.
+            Assert.IsType<PINLogin>(Restart());
+            Host.OnMain(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "0852");
+            page = await Select();
             Host.OnMain(() => Get<Switch>(page, "SwitchFinger").IsToggled = true);
             Assert.True(await Host.WaitFor(() => ConfigTableModel.SwitchFinger));
 
@@ -119,14 +124,14 @@ namespace Calvinix.Tests
             Host.Tap(WithText<Label>(page, "Cambiar PIN").Single());
             Assert.True(await Host.WaitFor(() => Host.CurrentPage is SetPIN));
             var set = Host.CurrentPage;
-            Host.OnMain(() => Get<Entry>(set, "EntryPIN").Text = "5678");
-            Host.OnMain(() => Get<Entry>(set, "RepitPIN").Text = "5678");
+            Host.OnMain(() => Get<Entry>(set, "EntryPIN").Text = "0678");
+            Host.OnMain(() => Get<Entry>(set, "RepitPIN").Text = "0678");
             Host.Click(Get<Button>(set, "agregar"));
             Assert.True(await Shown(page));
-            Assert.Equal(5678, Conf.Pin);
+            Assert.Equal(678, Conf.Pin);
 
             Assert.IsType<PINLogin>(Restart());
-            Host.OnMain(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "5678");
+            Host.OnMain(() => Get<Entry>(Host.CurrentPage, "PINCode").Text = "0678");
             page = await Select();
             Host.OnMain(() => Get<Switch>(page, "SwitchPIN").IsToggled = false);
             Host.OnMain(() => Get<Switch>(page, "SwitchSession").IsToggled = false);
