@@ -68,8 +68,8 @@ namespace Calvinix
 
         /// <summary>
         /// state is stored in constant.mapCharged, which OnAppearing reads to decide whether this
-        /// first appearance reloads the map. The static connect and OneSignal fields must be
-        /// assigned before construction, because both are dereferenced here.
+        /// first appearance reloads the map. The static connect and OneSignal fields are
+        /// assigned where they are declared, because both are dereferenced here.
         /// </summary>
         public MapShow(bool state)
         {
@@ -98,6 +98,7 @@ namespace Calvinix
             int id = 0;
 
             getPermissions();
+            chargedDataNotifi();
             module_release();
 
             Actualizar.IsEnabled = false;

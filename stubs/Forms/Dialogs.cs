@@ -13,7 +13,6 @@ namespace Xamarin.Forms.Host
     public class Dialog
     {
         public string Kind { get; internal set; }      // "alert", "sheet" or "prompt"
-        public Page Page { get; internal set; }
         public string Title { get; internal set; }
         public string Message { get; internal set; }
         public IReadOnlyList<string> Buttons { get; internal set; }
@@ -37,14 +36,14 @@ namespace Xamarin.Forms.Host
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, a) =>
                 Show(new Dialog
                 {
-                    Kind = "alert", Page = page, Title = a.Title, Message = a.Message,
+                    Kind = "alert", Title = a.Title, Message = a.Message,
                     Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(),
                     respond = text => a.SetResult(text == a.Accept),
                 }));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, a) =>
                 Show(new Dialog
                 {
-                    Kind = "sheet", Page = page, Title = a.Title, Message = null,
+                    Kind = "sheet", Title = a.Title, Message = null,
                     Buttons = (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel })
                         .Where(b => b != null).ToList(),
                     respond = text => a.SetResult(text),
@@ -53,7 +52,7 @@ namespace Xamarin.Forms.Host
             MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (page, a) =>
                 Show(new Dialog
                 {
-                    Kind = "prompt", Page = page, Title = a.Title, Message = a.Message,
+                    Kind = "prompt", Title = a.Title, Message = a.Message,
                     Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(),
                     respond = text => a.SetResult(text == a.Cancel ? null : text),
                 }));

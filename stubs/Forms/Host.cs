@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Jint;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Internals;
@@ -108,9 +107,6 @@ namespace Xamarin.Forms.Host
                 await Task.Delay(50);
             }
         }
-
-        // The JavaScript engine running the web view's page (null before it has HTML).
-        public static Engine Script(WebView web) => WebViews.Engine(web);
 
         // Runs a script in the web view's page and gives its value as text (null for null/undefined).
         public static string Eval(WebView web, string script) => WebViews.Evaluate(web, script);

@@ -58,9 +58,6 @@ namespace Xamarin.Forms.Host
                 html.BaseUrl ?? "about:blank", WebNavigationResult.Success));
         }
 
-        internal static Engine Engine(WebView web) =>
-            states.TryGetValue(web, out State s) ? s.Engine : null;
-
         // The value as text: strings as they are, null/undefined as null, objects as JSON.
         internal static string Evaluate(WebView web, string script)
         {

@@ -4,9 +4,9 @@ using Xamarin.Forms;
 
 namespace Lottie.Forms
 {
-    public enum AnimationSource { AssetOrBundle, Url, Json, Stream, EmbeddedResource }
+    public enum AnimationSource { AssetOrBundle }
 
-    public enum RepeatMode { Restart, Reverse }
+    public enum RepeatMode { Restart }
 
     public class AnimationView : View
     {

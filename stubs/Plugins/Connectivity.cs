@@ -6,7 +6,7 @@ using Plugin.Connectivity.Abstractions;
 
 namespace Plugin.Connectivity.Abstractions
 {
-    public enum ConnectionType { Cellular, WiFi, Desktop, Wimax, Other, Bluetooth }
+    public enum ConnectionType { WiFi }
 
     public class ConnectivityChangedEventArgs : EventArgs
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Fingerprint package, which no registry here serves. This machine has no
 // fingerprint sensor: the stand-in reports one and accepts the finger, unless a test sets
-// FingerprintImplementation.Available or .Authenticates to false.
+// FingerprintImplementation.Authenticates to false.
 using System.Threading.Tasks;
 using Plugin.Fingerprint.Abstractions;
 
@@ -10,12 +10,7 @@ namespace Plugin.Fingerprint.Abstractions
     {
         public AuthenticationRequestConfiguration(string title, string reason)
         {
-            Title = title;
-            Reason = reason;
         }
-
-        public string Title { get; }
-        public string Reason { get; }
     }
 
     public class FingerprintAuthenticationResult
@@ -34,14 +29,13 @@ namespace Plugin.Fingerprint
 {
     public class FingerprintImplementation : IFingerprint
     {
-        public bool Available { get; set; } = true;
         public bool Authenticates { get; set; } = true;
 
-        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(Available);
+        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(true);
 
         public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration config)
         {
-            return Task.FromResult(new FingerprintAuthenticationResult { Authenticated = Available && Authenticates });
+            return Task.FromResult(new FingerprintAuthenticationResult { Authenticated = Authenticates });
         }
     }
 

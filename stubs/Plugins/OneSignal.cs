@@ -1,12 +1,12 @@
 // Stand-in for the OneSignal push service SDK (Com.OneSignal), which no registry here serves.
-// No push service is reached: the builder keeps the handlers the app registers, and
-// RaiseNotificationReceived/RaiseNotificationOpened deliver a push to them, as the service would.
+// No push service is reached: the run has one builder, as a phone has one push service; it keeps the
+// received-push handler the app registers, and RaiseNotificationReceived delivers a push to it.
 using System;
 using Com.OneSignal.Abstractions;
 
 namespace Com.OneSignal.Abstractions
 {
-    public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+    public enum OSInFocusDisplayOption { Notification }
 
     // A received push; the app reads none of its contents.
     public class OSNotification
@@ -24,31 +24,18 @@ namespace Com.OneSignal.Abstractions
 
     public class XamarinBuilder
     {
-        public XamarinBuilder(string appId) { AppId = appId; }
+        NotificationReceived received;
 
-        public string AppId { get; }
-        public OSInFocusDisplayOption DisplayOption { get; private set; }
-        public NotificationReceived NotificationReceivedHandler { get; private set; }
-        public NotificationOpened NotificationOpenedHandler { get; private set; }
-
-        public XamarinBuilder InFocusDisplaying(OSInFocusDisplayOption option)
-        {
-            DisplayOption = option;
-            return this;
-        }
+        public XamarinBuilder InFocusDisplaying(OSInFocusDisplayOption option) => this;
 
         // A later registration replaces the earlier handler.
         public XamarinBuilder HandleNotificationReceived(NotificationReceived handler)
         {
-            NotificationReceivedHandler = handler;
+            received = handler;
             return this;
         }
 
-        public XamarinBuilder HandleNotificationOpened(NotificationOpened handler)
-        {
-            NotificationOpenedHandler = handler;
-            return this;
-        }
+        public XamarinBuilder HandleNotificationOpened(NotificationOpened handler) => this;
 
         public void EndInit()
         {
@@ -57,12 +44,7 @@ namespace Com.OneSignal.Abstractions
         // Delivers a push as the service would.
         public void RaiseNotificationReceived(OSNotification notification)
         {
-            NotificationReceivedHandler?.Invoke(notification);
-        }
-
-        public void RaiseNotificationOpened(OSNotificationOpenedResult result)
-        {
-            NotificationOpenedHandler?.Invoke(result);
+            received?.Invoke(notification);
         }
     }
 }
@@ -77,7 +59,9 @@ namespace Com.OneSignal
         readonly string userId = Guid.NewGuid().ToString();
         readonly string pushToken = Guid.NewGuid().ToString("N");
 
-        public XamarinBuilder StartInit(string appId) => new XamarinBuilder(appId);
+        readonly XamarinBuilder builder = new XamarinBuilder();
+
+        public XamarinBuilder StartInit(string appId) => builder;
 
         public void IdsAvailable(IdsAvailableCallback callback)
         {

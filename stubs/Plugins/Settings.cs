@@ -1,7 +1,6 @@
 // Stand-in for the Xam.Plugins.Settings package, which no registry here serves: app settings kept
 // as key=value lines in a file in the app's data folder (CrossSettings.Folder, set by the
 // platform start), read afresh on every call so a later run, or a changed folder, sees the file.
-// With no folder set the values are kept in memory only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,14 +26,12 @@ namespace Plugin.Settings
     {
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         readonly object gate = new object();
-        Dictionary<string, string> memory = new Dictionary<string, string>();
 
-        static string FilePath => CrossSettings.Folder == null ? null : Path.Combine(CrossSettings.Folder, "settings.txt");
+        static string FilePath => Path.Combine(CrossSettings.Folder, "settings.txt");
 
         Dictionary<string, string> Load()
         {
             string path = FilePath;
-            if (path == null) return new Dictionary<string, string>(memory);
             var values = new Dictionary<string, string>();
             if (File.Exists(path))
             {
@@ -61,18 +58,10 @@ namespace Plugin.Settings
             {
                 var values = Load();
                 values[key] = value;
-                string path = FilePath;
-                if (path == null)
-                {
-                    memory = values;
-                }
-                else
-                {
-                    Directory.CreateDirectory(CrossSettings.Folder);
-                    var lines = new List<string>();
-                    foreach (var pair in values) lines.Add(pair.Key + "=" + pair.Value);
-                    File.WriteAllLines(path, lines);
-                }
+                Directory.CreateDirectory(CrossSettings.Folder);
+                var lines = new List<string>();
+                foreach (var pair in values) lines.Add(pair.Key + "=" + pair.Value);
+                File.WriteAllLines(FilePath, lines);
                 return true;
             }
         }

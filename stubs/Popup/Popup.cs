@@ -10,7 +10,7 @@ using Rg.Plugins.Popup.Pages;
 
 namespace Rg.Plugins.Popup.Enums
 {
-    public enum MoveAnimationOptions { None, Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center }
 }
 
 namespace Rg.Plugins.Popup.Animations

@@ -281,8 +281,6 @@ namespace TrackingServer
                 st.SetTones(u.userID, F(f, "device"), F(f, "string"));
                 return Ok(new { error = "False", msg = "Agregado" });
             });
-
-            app.MapGet("/ARF/GetVersion.php", () => { lock (st) return Ok(new { error = "false", version = st.version }); });
         }
 
         static string Sms(Device d, int i) => i < d.sms.Count ? d.sms[i] : "";
@@ -361,7 +359,6 @@ namespace TrackingServer
                 Odometer = e.odometer.ToString("0.0", Inv),
                 Address = e.address,
                 VehicleBatteryVolts = e.battery.ToString("0.0", Inv),
-                EngineRPM = e.speed > 0 ? ((int)(800 + e.speed * 25)).ToString(Inv) : "0",
                 FuelLevel = e.fuel?.ToString("0.0", Inv) ?? "",
             };
         }

@@ -46,7 +46,6 @@ namespace TrackingServer
         public const string General = "999999999999999";
         public const string GeneralNumber = "0900000000";
 
-        public string version;
         public Account account;
         public List<User> users = new();
         public List<Device> devices = new();
