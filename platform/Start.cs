@@ -43,10 +43,13 @@ namespace Calvinix.Platform
             this.server = new Uri(server.TrimEnd('/') + "/");
         }
 
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        // As over a phone's network, a reply comes in a later turn of the main thread than its
+        // request, never within the step that sent it.
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
+            await Task.Yield();
             request.RequestUri = new Uri(server, request.RequestUri.PathAndQuery.TrimStart('/'));
-            return base.SendAsync(request, cancellationToken);
+            return await base.SendAsync(request, cancellationToken);
         }
     }
 }
