@@ -38,6 +38,13 @@ namespace Calvinix.Tests
             return App;
         }
 
+        // Runs f on the app's SQLite database of the last start.
+        public static T Db<T>(Func<SQLite.SQLiteConnection, T> f)
+        {
+            using (var db = new SQLite.SQLiteConnection(Path.Combine(DataFolder, "CalviNixDB.db3")))
+                return f(db);
+        }
+
         // Stops the server and closes what the app left open (dialogs, popups, timers).
         public static void Stop()
         {

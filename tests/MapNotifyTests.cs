@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
@@ -32,11 +31,7 @@ namespace Calvinix.Tests
             map = (MapShow)ListMenuItem.MenuList[0].Page;
         }
 
-        static List<T> Db<T>(string sql, params object[] args) where T : new()
-        {
-            using (var db = new SQLite.SQLiteConnection(Path.Combine(Harness.DataFolder, "CalviNixDB.db3")))
-                return db.Query<T>(sql, args);
-        }
+        static List<T> Db<T>(string sql, params object[] args) where T : new() => Harness.Db(db => db.Query<T>(sql, args));
 
         static List<ListMessageTable> Stored(string where = "1") => Db<ListMessageTable>("SELECT * FROM ListMessageTable WHERE " + where);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalviNix.Model;
@@ -44,13 +43,7 @@ namespace Calvinix.Tests
         // The app again on the same phone: the page its start chose.
         static Page Restart() => ((NavigationPage)Harness.Start(fresh: false).MainPage).RootPage;
 
-        static ConfigTable Conf => Db(db => db.Table<ConfigTable>().First());
-
-        static T Db<T>(Func<SQLite.SQLiteConnection, T> f)
-        {
-            using (var db = new SQLite.SQLiteConnection(Path.Combine(Harness.DataFolder, "CalviNixDB.db3")))
-                return f(db);
-        }
+        static ConfigTable Conf => Harness.Db(db => db.Table<ConfigTable>().First());
 
         // Views with the given text (rows and buttons that carry no name).
         static List<T> WithText<T>(Element e, string text) where T : Xamarin.Forms.View =>
@@ -223,7 +216,7 @@ namespace Calvinix.Tests
             Host.Click(Get<Button>(view, "cambiar"));
             Assert.True(await Shown(page));
             Assert.Equal("nueva456", Harness.Server.Store.users.Single(u => u.userID == "admin").password);
-            Assert.Equal("nueva456", Db(db => db.Table<LoginDataTable>().First()).Pass);
+            Assert.Equal("nueva456", Harness.Db(db => db.Table<LoginDataTable>().First()).Pass);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalviNix.Model;
@@ -15,11 +14,8 @@ namespace Calvinix.Tests
     {
         public void Dispose() => Harness.Stop();
 
-        static List<T> Rows<T>() where T : new()
-        {
-            using (var db = new SQLite.SQLiteConnection(Path.Combine(Harness.DataFolder, "CalviNixDB.db3")))
-                return db.CreateTable<T>() >= 0 ? db.Table<T>().ToList() : null;
-        }
+        static List<T> Rows<T>() where T : new() =>
+            Harness.Db(db => db.CreateTable<T>() >= 0 ? db.Table<T>().ToList() : null);
 
         // The page on top of the app's navigation stack (the Menu, not its detail).
         static Page Top => ((NavigationPage)Harness.App.MainPage).CurrentPage;

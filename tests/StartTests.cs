@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -51,11 +50,7 @@ namespace Calvinix.Tests
         public static IEnumerable<Element> All(Element e) =>
             new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
 
-        public static void Sql(string sql)
-        {
-            using (var db = new SQLite.SQLiteConnection(Path.Combine(Harness.DataFolder, "CalviNixDB.db3")))
-                db.Execute(sql);
-        }
+        public static void Sql(string sql) => Harness.Db(db => db.Execute(sql));
 
         // The page that App.OnStart chose, before that page moves on by itself.
         static Page Route(bool fresh = false)
