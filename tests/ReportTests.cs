@@ -15,11 +15,13 @@ namespace Calvinix.Tests
     {
         public void Dispose() => Harness.Stop();
 
-        // Signs in as admin and opens "Reportes" from the menu once the vehicles are loaded.
-        static async Task<ReportView> OpenReports()
+        // Signs in as admin (with this password, if given) and opens "Reportes" from the menu once
+        // the vehicles are loaded.
+        static async Task<ReportView> OpenReports(string password = null)
         {
             Harness.Start();
-            await StartTests.ToMenu();
+            if (password != null) Harness.Server.Store.users.First(u => u.userID == "admin").password = password;
+            await StartTests.ToMenu(password: password ?? "admin123");
             Assert.True(await Host.WaitFor(() => constant.DeviceList != null));
             return (ReportView)await StartTests.Open("Reportes");
         }
@@ -65,7 +67,7 @@ namespace Calvinix.Tests
         [Fact]
         public async Task Events_and_speed_reports_fill_the_map_and_list_and_open_the_pdf()
         {
-            var page = await OpenReports();
+            var page = await OpenReports("admin&123#");
             await Generate(page, "Camioneta 02", "Reporte de eventos", -3, -1);
             var rows = ((IEnumerable)Host.Find<ListView>(page, "ListPinView").ItemsSource).Cast<EventData>().ToList();
             Assert.Equal(63, rows.Count);
@@ -78,11 +80,25 @@ namespace Calvinix.Tests
 
             ClickPdf(page);
             string d = DateTime.Today.AddDays(-3).ToString("yyyy/M/d");
-            Assert.Contains(Xamarin.Essentials.Browser.Opened, u => u.Contains("device=860000000000002&from=" + d + "/00:00:00&to=")
+            Assert.Contains(Xamarin.Essentials.Browser.Opened, u => u.Contains("&pass=admin%26123%23&device=860000000000002&from=" + d + "/00:00:00&to=")
                 && u.EndsWith("/23:59:00&tipo_reporte=total_eventos"));
 
-            // Speed above 80 km/h for Auto 03: only those events, and the map of the events report is gone.
+            // A row picked on the list opens its marker; clearing the pick leaves it open.
+            var list = Host.Find<ListView>(page, "ListPinView");
+            Host.OnMain(() => list.SelectedItem = rows[5]);
+            Host.OnMain(() => list.SelectedItem = null);
+            Assert.Equal("6", Js(page, "opened.index"));
+
+            // A speed that is not a number is told, and the report can be run again.
             Back(page);
+            Pick(page, "Auto 03", "Reporte por velocidad");
+            Host.OnMain(() => Host.Find<Entry>(page, "EntrySpeed").Text = "8..0");
+            Host.Click(Host.Find<Button>(page, "ReprotGo"));
+            Assert.True(await Host.WaitFor(() => Host.Dialogs.Any(x => x.Message == "Velocidad ingresada no es valida")));
+            Host.Answer("OK");
+            Assert.True(await Host.WaitFor(() => Host.Find<Button>(page, "ReprotGo").IsEnabled));
+
+            // Speed above 80 km/h for Auto 03: only those events, and the map of the events report is gone.
             await Generate(page, "Auto 03", "Reporte por velocidad", -3, -2, speed: "80");
             rows = ((IEnumerable)Host.Find<ListView>(page, "ListPinView").ItemsSource).Cast<EventData>().ToList();
             Assert.Equal(4, rows.Count);
@@ -109,8 +125,13 @@ namespace Calvinix.Tests
             Assert.Equal(DateTime.Today.AddDays(-2).AddHours(11).AddMinutes(36).AddSeconds(8).ToString(), pairs[3].Apagado);
             Assert.Equal("02:08:20", Host.Find<Label>(page, "time").Text);
             Assert.Equal("40.3", Host.Find<Label>(page, "km").Text);
-            // The map holds this report's four pairs only.
+            // The map holds this report's four pairs only; a pair picked on the list is drawn again,
+            // and clearing the pick draws nothing.
             Assert.Equal("4|0", Js(page, "[onOff.length, markers.length].join('|')"));
+            var list = Host.Find<ListView>(page, "ListEventDetail");
+            Host.OnMain(() => list.SelectedItem = pairs[1]);
+            Host.OnMain(() => list.SelectedItem = null);
+            Assert.Equal("5", Js(page, "onOff.length"));
         }
 
         [Fact]

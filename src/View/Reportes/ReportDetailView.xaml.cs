@@ -24,7 +24,7 @@ namespace Calvinix.View.Reportes
         /// Used as the decimal separator of the current culture, so coordinate and speed text can
         /// be rewritten to whatever separator double.Parse expects here.
         /// </summary>
-        public static string CultureDecimalSeparador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentDecimalSeparator;
+        public static string CultureDecimalSeparador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public static string CultureDateTimeParser = System.Globalization.CultureInfo.CurrentCulture.Name;
         /// <summary>
         /// Static, so it is shared by every instance of this page; OnDisappearing empties it.
@@ -100,8 +100,8 @@ namespace Calvinix.View.Reportes
                     List<ListPin> items = new List<ListPin>();
 
                     Polyline pol = new Polyline();
-                    // Holds the last position added. If no event is added, it stays at the default
-                    // (0, 0), and the camera is centred there.
+                    // Holds the last position added. If no event is added, the camera stays where it
+                    // is.
                     Xamarin.Forms.GoogleMaps.Position pinposition = new Xamarin.Forms.GoogleMaps.Position();
                     pol.ZIndex = 1;
                     for (int i = 0; i < list.Count; i++)
@@ -155,9 +155,12 @@ namespace Calvinix.View.Reportes
                         this.Map.Polylines.Add(pol);
                     }
                     // Centres on the last event added, with a 5 km radius.
-                    this.Map.MoveToRegion(
-                    MapSpan.FromCenterAndRadius(
-                    (pinposition), Distance.FromKilometers(5)));
+                    if (pol.Positions.Count > 0)
+                    {
+                        this.Map.MoveToRegion(
+                        MapSpan.FromCenterAndRadius(
+                        (pinposition), Distance.FromKilometers(5)));
+                    }
 
                     // Newest index first. Index must be integer text, or int.Parse throws when the
                     // list is enumerated.
@@ -223,9 +226,12 @@ namespace Calvinix.View.Reportes
                     {
                         this.Map.Polylines.Add(pol);
                     }
-                    this.Map.MoveToRegion(
-                    MapSpan.FromCenterAndRadius(
-                    (pinposition), Distance.FromKilometers(5)));
+                    if (pol.Positions.Count > 0)
+                    {
+                        this.Map.MoveToRegion(
+                        MapSpan.FromCenterAndRadius(
+                        (pinposition), Distance.FromKilometers(5)));
+                    }
 
                     ListPinView.ItemsSource = items.OrderByDescending(Items => int.Parse(Items.Index));
                 }
@@ -268,6 +274,10 @@ namespace Calvinix.View.Reportes
         private void ListPinView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             ListPin value = e.SelectedItem as ListPin;
+            if (value == null)
+            {
+                return;
+            }
 
             IList<Pin> pins = this.Map.Pins;
             for (int i = 0; i < pins.Count; i++)
@@ -290,8 +300,7 @@ namespace Calvinix.View.Reportes
         /// <summary>
         /// Speeds below 2 always get the stopped dot, whatever the heading. Otherwise the heading
         /// picks one of eight 45° sectors centred on 0, 45, … 315, numbered h0 to h7. For example,
-        /// 90 falls in 68–113, giving h2. A heading of 0 up to but not including 1, or anything
-        /// over 360, falls through to the stopped dot.
+        /// 90 falls in 68–113, giving h2. A heading over 360 falls through to the stopped dot.
         /// </summary>
         private string CalculatePushPin(string heading, string speed)
         {
@@ -301,7 +310,7 @@ namespace Calvinix.View.Reportes
             {
                 return "pin_red_dot.png";
             }
-            if ((mheading >= 337 && mheading <= 360) || (mheading >= 1 && mheading < 23))
+            if ((mheading >= 337 && mheading <= 360) || (mheading >= 0 && mheading < 23))
             {
                 return "pin_green_h0.png";
             }
@@ -353,9 +362,9 @@ namespace Calvinix.View.Reportes
             double dist =
                 Math.Sin(rlat1) * Math.Sin(rlat2) + Math.Cos(rlat1) *
                 Math.Cos(rlat2) * Math.Cos(rtheta);
-            // Rounding can push the cosine slightly above 1 for identical points, and Math.Acos
-            // then returns NaN.
-            dist = Math.Acos(dist);
+            // Rounding can push the cosine slightly above 1 for identical points, where Math.Acos
+            // would return NaN, so it is held at 1.
+            dist = Math.Acos(Math.Min(1, dist));
             dist = dist * 180 / Math.PI;
             dist = dist * 60 * 1.1515;
 

@@ -18,7 +18,7 @@ namespace Calvinix.View.Reportes
         /// </summary>
         public static List<EventData> ListEvent=new List<EventData>();
         public static List<listDay> listDayCollect = new List<listDay>(); 
-        public static string CultureDecimalSeparador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentDecimalSeparator;
+        public static string CultureDecimalSeparador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public static string url_pas;
         public static string Ltotal = "El total de kilometros recorridos son: ";
         public ReportGraficView(List<EventData> data,string Title,string vehiculo, int typeGrafica, string url_send)
@@ -66,10 +66,9 @@ namespace Calvinix.View.Reportes
             var xAxis = new OxyPlot.Axes.CategoryAxis { Position = OxyPlot.Axes.AxisPosition.Bottom, Key = "Dias" };
             List<string> keys = new List<string>();           
             // The period total is the last event's odometer minus the first's. This needs
-            // ListEvent to be in chronological order and non-empty, because an empty list throws
-            // here.
-            double kmInit = parseDouble( ListEvent[0].Odometer);
-            double maxkm = parseDouble( ListEvent[ListEvent.Count-1].Odometer) - kmInit;
+            // ListEvent to be in chronological order; an empty list gives 0.
+            double kmInit = ListEvent.Count > 0 ? parseDouble( ListEvent[0].Odometer) : 0;
+            double maxkm = (ListEvent.Count > 0 ? parseDouble( ListEvent[ListEvent.Count-1].Odometer) : 0) - kmInit;
             totalLabel.Text = Ltotal + maxkm.ToString("0.##") + "Km";
             for (int i = 0; i < ListEvent.Count; i++)
             {

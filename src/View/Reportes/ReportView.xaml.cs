@@ -21,7 +21,7 @@ namespace Calvinix.View.Reportes
         public static string VehicleSelectDescr { get; set; }
         public static int TypeReportSelect { get; set; }
         public static string tableName { get; set; }
-        public static string CultureDecimalSeparador = CultureInfo.CurrentCulture.NumberFormat.PercentDecimalSeparator;
+        public static string CultureDecimalSeparador = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public static string CultureDateTimeParser = CultureInfo.CurrentCulture.Name;
         public static string EventDetail = "Reporte de Evento Detallado";
 
@@ -331,12 +331,12 @@ namespace Calvinix.View.Reportes
             ReprotGo.IsEnabled = false;
             string rf = desdePciker.Date.Year.ToString() + "/" + desdePciker.Date.Month.ToString() + "/" + desdePciker.Date.Day.ToString() + "/" + time_desde_Picker.Time.ToString();
             string rt = hastaPicker.Date.Year.ToString() + "/" + hastaPicker.Date.Month.ToString() + "/" + hastaPicker.Date.Day.ToString() + "/" + time_hasta_Picker.Time.ToString();
-            if (tipo_reporte_selected.Equals("velocidad"))
+            if (TypeReportSelect == 1)
             {
                 tipo_reporte_selected = EntrySpeed.Text + "_velocidad";
             }
 
-            url_page_pdf = "https://tracking.example/reports/view_reports.php?account=" + constant.accountID + "&user=" + constant.userID + "&pass=" + constant.pass + "&device=" + vehicleSelect + "&from=" + rf + "&to=" + rt + "&tipo_reporte=" + tipo_reporte_selected;
+            url_page_pdf = "https://tracking.example/reports/view_reports.php?account=" + Uri.EscapeDataString(constant.accountID) + "&user=" + Uri.EscapeDataString(constant.userID) + "&pass=" + Uri.EscapeDataString(constant.pass) + "&device=" + Uri.EscapeDataString(vehicleSelect) + "&from=" + rf + "&to=" + rt + "&tipo_reporte=" + Uri.EscapeDataString(tipo_reporte_selected);
             Device.BeginInvokeOnMainThread(async () =>
            {
                RestClient client = new RestClient();
@@ -446,9 +446,22 @@ namespace Calvinix.View.Reportes
                        else if (TypeReportSelect == 1)
                        {
                            bool puedo = false;
+                           double speedMin;
+                           try
+                           {
+                               speedMin = parseDouble(EntrySpeed.Text);
+                           }
+                           catch (FormatException)
+                           {
+                               await DisplayAlert("Alerta", "Velocidad ingresada no es valida", "OK");
+                               ReprotGo.IsEnabled = true;
+                               controlIndicator.IsVisible = false;
+                               controlIndicator.IsRunning = false;
+                               return;
+                           }
                            for (int i = 0; i < dataEvent.Count; i++)
                            {
-                               if (parseDouble(dataEvent[i].Speed) >= parseDouble(EntrySpeed.Text))
+                               if (parseDouble(dataEvent[i].Speed) >= speedMin)
                                {
                                    puedo = true;
                                    break;
@@ -468,7 +481,7 @@ namespace Calvinix.View.Reportes
                                webView.Eval(string.Format("delPoint()"));
                                for (int i = 0; i < dataEvent.Count; i++)
                                {
-                                   if (parseDouble(dataEvent[i].Speed) >= parseDouble(EntrySpeed.Text))
+                                   if (parseDouble(dataEvent[i].Speed) >= speedMin)
                                    {
                                        //Seteamos los valores de las graficas
 
@@ -750,12 +763,20 @@ namespace Calvinix.View.Reportes
         private void ListPinView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             EventData seletedEvent = (EventData)e.SelectedItem;
+            if (seletedEvent == null)
+            {
+                return;
+            }
             webView.Eval(string.Format($"openLayer({seletedEvent.Index})"));
         }
 
         private void ListEventDetail_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             listEventClass item = e.SelectedItem as listEventClass;
+            if (item == null)
+            {
+                return;
+            }
 
             string lat_icon = JsValue(item.latlng.latOn);
             string lng_icon = JsValue(item.latlng.lngOn);
