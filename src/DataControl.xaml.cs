@@ -151,7 +151,7 @@ namespace Calvinix
         async private void Geozona_Selected(object sender, SelectedItemChangedEventArgs e)
         {
             var Response = (Zone)e.SelectedItem;
-            if (Response.geozoneID != null)
+            if (Response != null && Response.geozoneID != null)
             {
                 string action = await DisplayActionSheet("Opciones", "Cancelar", null, "Eliminar");
                 // Only the "Eliminar" choice below acts; cancel and dismissing the sheet fall
@@ -229,6 +229,7 @@ namespace Calvinix
         /// </summary>
         public async Task GetGroupID()
         {
+            hasGroup = false;
             RestClient client = new RestClient();
 
             GetGroupList response = await client.getGroup<GetGroupList>(constant.accountID, constant.userID);
@@ -279,7 +280,7 @@ namespace Calvinix
                 }
                 else
                 {
-                    item_options.IsVisible = false;
+                    item_options.IsVisible = hasGroup;
                     hasVehicle = false;
                     crear_geozona.IsVisible = true;
                 }
@@ -363,7 +364,7 @@ namespace Calvinix
                 return;
             }
             
-            if ((tipo != "" && latitud != "" && longitud != "" && identificador != "" && geozona_id != ""))
+            if ((tipo != "" && latitud != "" && longitud != "" && !String.IsNullOrEmpty(identificador) && geozona_id != ""))
             {
                 RestClient client = new RestClient();
                 CreateZonaApp response = await client.CreateGeozoneApp<CreateZonaApp>(
@@ -401,7 +402,7 @@ namespace Calvinix
                 crear_geozona.IsVisible = true;
             }
 
-            if (aux == 1 && !isGroup)
+            if (aux == (hasGroup ? 1 : 0) && !isGroup)
             {
                 identificador_grupoID = "sinGrupo";
                 item_group.IsVisible = false;
@@ -432,7 +433,7 @@ namespace Calvinix
             }
             else if (!hasGroup && hasVehicle)
             {
-                if (aux == 2)
+                if (aux == 1)
                 {
                     item_group.IsVisible = false;
                     item_vehicle.IsVisible = true;
@@ -535,11 +536,13 @@ namespace Calvinix
         }
 
         /// <summary>
-        /// When the user has a default group (a non-empty reply), it becomes the initial assignment
-        /// target and isGroup is set.
+        /// Clears the target and isGroup an earlier page left. When the user has a default group (a
+        /// non-empty reply), it becomes the initial assignment target and isGroup is set.
         /// </summary>
         async public Task valGroupID()
         {
+            isGroup = false;
+            identificador_grupoID = null;
             RestClient client = new RestClient();
             var response = await client.valueGroupID<string>(constant.accountID, constant.userID);
             if (response != null)

@@ -133,6 +133,46 @@ namespace Calvinix.Tests
         }
 
         [Fact]
+        public async Task Without_groups_zones_go_to_all_vehicles_or_one_vehicle()
+        {
+            var page = await Open(options: 2, setup: s => s.groups.Clear());
+            Place(page, "todos");
+            Host.Eval(Find<WebView>(page, "webviewubicacion"), "setPoint(-2.2, -79.95)");
+            Assign(page, "Todos");
+            Assert.Equal("sinGrupo", (await Create(page, "todos")).identificador);
+
+            Place(page, "auto");
+            Assign(page, "Vehiculo");
+            Assert.True(Find<Picker>(page, "item_vehicle").IsVisible);
+            Host.OnMain(() => Find<Picker>(page, "item_vehicle").SelectedIndex = 2);
+            Assert.True(await Host.WaitFor(() => DataControl.identificador_grupoID == "860000000000003"));
+            Assert.Equal("860000000000003", (await Create(page, "auto")).identificador);
+        }
+
+        [Fact]
+        public async Task With_one_vehicle_zones_go_to_a_group()
+        {
+            var page = await Open(options: 1, setup: s =>
+            {
+                s.devices.RemoveRange(1, 2);
+                // The vehicle list answers once this run's page shows the groups.
+                var old = Host.OnMain(() => ListMenuItem.MenuList.Select(i => i.Page).ToList());
+                var shown = Task.Run(() => Host.WaitFor(() => ListMenuItem.MenuList.FirstOrDefault(i => i.MenuTitle == "Herramientas de Control")?.Page is DataControl d
+                    && !old.Contains(d) && Find<Picker>(d, "item_options").Items.Contains("Grupo"), 30000));
+                Harness.Server.Hold = path => path == "/events/data.json" ? shown : Task.CompletedTask;
+            });
+            Assert.True(await Host.WaitFor(() => Find<Button>(page, "crear_geozona").IsVisible));
+            Place(page, "grupo");
+            Host.Eval(Find<WebView>(page, "webviewubicacion"), "setPoint(-2.1, -79.9)");
+            Host.Click(Find<Button>(page, "crear_geozona")); // no assignment chosen yet: nothing is sent
+            Assert.True(Find<Picker>(page, "item_options").IsVisible);
+            Assign(page, "Grupo");
+            Host.OnMain(() => Find<Picker>(page, "item_group").SelectedIndex = 0);
+            Assert.True(await Host.WaitFor(() => DataControl.identificador_grupoID == "Flota"));
+            Assert.Equal("Flota", (await Create(page, "grupo")).identificador);
+        }
+
+        [Fact]
         public async Task A_user_bound_to_a_group_creates_zones_for_that_group()
         {
             var page = await Open(options: 2, setup: s => s.users.First(u => u.userID == "admin").group = "Reparto");
@@ -142,6 +182,21 @@ namespace Calvinix.Tests
             Assign(page, "Todos");
             var zone = await Create(page, "reparto");
             Assert.Equal("Reparto", zone.identificador);
+
+            // Signed out, the default group taken away, signed in again: the new page keeps none of it.
+            var menu = (Menu)((NavigationPage)Harness.App.MainPage).CurrentPage;
+            Host.OnMain(() => Find<ListView>(menu.Master, "ListMenu").SelectedItem = ListMenuItem.MenuList.First(i => i.MenuTitle == "Salir"));
+            await Alert("Esta seguro que desea salir de la cuenta?", "Si");
+            Harness.Server.Store.users.First(u => u.userID == "admin").group = "";
+            await StartTests.ToMenu();
+            page = (DataControl)await StartTests.Open("Herramientas de Control");
+            Assert.True(await Host.WaitFor(() => Find<Picker>(page, "item_options").Items.Count == 3));
+            Place(page, "todos");
+            Host.Eval(Find<WebView>(page, "webviewubicacion"), "setPoint(-2.2, -79.95)");
+            Assign(page, "Grupo");
+            Host.Click(Find<Button>(page, "crear_geozona")); // no group picked yet: nothing is sent
+            Assign(page, "Todos");
+            Assert.Equal("sinGrupo", (await Create(page, "todos")).identificador);
         }
 
         [Fact]

@@ -22,6 +22,10 @@ namespace TrackingServer
         public Store Store { get; private set; }
         WebApplication app;
 
+        // A test may hold back the answer to a path: the request waits for the task given for it,
+        // as a phone's network may answer one request later than another.
+        public Func<string, System.Threading.Tasks.Task> Hold = path => System.Threading.Tasks.Task.CompletedTask;
+
         static readonly JsonSerializerOptions Json = new() { PropertyNamingPolicy = null };
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
@@ -67,6 +71,7 @@ namespace TrackingServer
             app.MapPost(path, async (HttpRequest req) =>
             {
                 var form = req.HasFormContentType ? await req.ReadFormAsync() : new FormCollection(null);
+                await Hold(path);
                 lock (Store) return handler(form);
             });
         }

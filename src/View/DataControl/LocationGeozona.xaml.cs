@@ -20,14 +20,13 @@ namespace Calvinix.View.DataControl
 
         public static string descripcion;
         /// <summary>
-        /// Runs map loading before the zone lookup, so the page source is set before any script
-        /// call is sent to the web view.
+        /// Sets the map page, then sends the zone's script calls once the web view has loaded it.
         /// </summary>
         public LocationGeozona(List<Zone> list,string geozoneID)
         {
             InitializeComponent();        
+            webviewubicacion.Navigated += (sender, e) => Onstart(list, geozoneID);
             LoadMapAsync();
-            Onstart(list, geozoneID);
         }
 
         /// <summary>
@@ -100,8 +99,8 @@ namespace Calvinix.View.DataControl
             }
             else
             {
-                // Without the resource the map page is never set, so later script calls have no
-                // page to run in.
+                // Without the resource the map page is never set, so the zone's script calls are
+                // never sent.
                 DisplayAlert("Aviso!", "error al cargar el mapa...", "entendido");
             }
         }

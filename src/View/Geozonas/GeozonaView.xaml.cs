@@ -16,8 +16,8 @@ namespace Calvinix.View.Geozonas
     {
         /// <summary>
         /// These fields are static, so they keep their values across page instances. For example,
-        /// geozona_id and identificador_grupoID from an earlier visit persist until they are
-        /// overwritten.
+        /// geozona_id from an earlier visit persists until it is overwritten; identificador_grupoID
+        /// and hasGroup are cleared for each new page.
         /// </summary>
         public static List<DeviceList> DeviceList;
         public static string almacen_coordenadas;
@@ -38,6 +38,7 @@ namespace Calvinix.View.Geozonas
             opciones.IsVisible = false;
             // The initial radius shown is 200, even though the entry's placeholder reads 250.
             radio_geozona.Text = "200";
+            identificador_grupoID = null;
             GetGroupID();
             LoadDevices();
         }
@@ -45,10 +46,11 @@ namespace Calvinix.View.Geozonas
         /* Con esta funcion accedemos al id del grupo. */
         public async Task GetGroupID()
         {
+            hasGroup = false;
             RestClient _restService = new RestClient();
 
-            // The "Grupo" option and the group names are added only when at least one group
-            // exists.
+            // The "Grupo" option (always second, after "TODOS") and the group names are added only
+            // when at least one group exists.
             GetGroupList getGroupList = await _restService.getGroup<GetGroupList>(constant.accountID, constant.userID);
             if (getGroupList != null)
             {
@@ -58,7 +60,7 @@ namespace Calvinix.View.Geozonas
                     if (ob.Count > 0)
                     {
                         item_options.IsVisible = true;
-                        item_options.Items.Add("Grupo");
+                        item_options.Items.Insert(1, "Grupo");
                         hasGroup = true;
                         for (int i = 0; i < ob.Count; i++)
                         {
@@ -68,8 +70,6 @@ namespace Calvinix.View.Geozonas
                 }
                 else
                 {
-                    // hasGroup is reset only when the group list itself is null. An empty list
-                    // leaves the previous static value unchanged.
                     hasGroup = false;
                 }
             }
@@ -110,7 +110,7 @@ namespace Calvinix.View.Geozonas
             if (event_obj != null)
             {
                 // The vehicle option is offered only with two or more devices. A single device or
-                // none hides the whole assignment picker.
+                // none hides the assignment picker unless groups were found.
                 if (event_obj.DeviceList.Count > 1)//Agregamos la opcion de Vehiculo, si tiene +1 vehiculos
                 {
                     item_options.IsVisible = true;
@@ -123,7 +123,7 @@ namespace Calvinix.View.Geozonas
                 }
                 else//Caso contrario ocultamos la opcion si tiene 1 o no tiene vehiculos.
                 {
-                    item_options.IsVisible = false;
+                    item_options.IsVisible = hasGroup;
                     hasVehicle = false;
                 }
             }
@@ -192,7 +192,7 @@ namespace Calvinix.View.Geozonas
             }
 
             // If any of these checks fails, the method returns without showing a message.
-            if (name != "" && x != "" && y != "" && identificador != "" && geozona_id != "")
+            if (name != "" && x != "" && y != "" && !string.IsNullOrEmpty(identificador) && geozona_id != "")
             {
                 //Consumimos el servicio para crear la Geozona nueva en el interfaz de usuario.
                 RestClient _restService = new RestClient();
@@ -273,7 +273,7 @@ namespace Calvinix.View.Geozonas
             }
             else if (hasGroup == false && hasVehicle == true)
             {
-                if (index_options == 2)
+                if (index_options == 1)
                 {
                     item_group.IsVisible = false;
                     item_vehicle.IsVisible = true;
