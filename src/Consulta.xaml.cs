@@ -43,9 +43,9 @@ namespace Calvinix
         }
 
         /// <summary>
-        /// Failures are swallowed silently, so a device without a dialer gives no feedback.
+        /// A failure to open the dialer is shown to the user, as the WhatsApp rows do.
         /// </summary>
-        void llamar_Clicked(object sender, EventArgs e)
+        async void llamar_Clicked(object sender, EventArgs e)
         {
             try
             {
@@ -55,13 +55,15 @@ namespace Calvinix
             {
                 // Número de teléfono vacío o null
             }
-            catch (FeatureNotSupportedException)
+            catch (FeatureNotSupportedException ex)
             {
                 // La función no está soportada en el dispositivo
+                await DisplayAlert("Error", ex.Message, "OK");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Otro error
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
       

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -108,14 +109,14 @@ namespace Calvinix
             {
                 Speed.Text = "KM/H ↥:";
                 List<EventDetailsModel> filter = new List<EventDetailsModel>();
-                filter.AddRange(EventDetails.EDM.OrderByDescending(item => double.Parse(item.Speed)));
+                filter.AddRange(EventDetails.EDM.OrderByDescending(item => double.Parse(item.Speed, CultureInfo.InvariantCulture)));
                 ListViewEvents.ItemsSource = filter;
             }
             else
             {
                 Speed.Text = "KM/H ↧:";
                 List<EventDetailsModel> filter = new List<EventDetailsModel>();
-                filter.AddRange(EventDetails.EDM.OrderBy(item => double.Parse(item.Speed)));
+                filter.AddRange(EventDetails.EDM.OrderBy(item => double.Parse(item.Speed, CultureInfo.InvariantCulture)));
                 ListViewEvents.ItemsSource = filter;
             }
 
@@ -164,7 +165,7 @@ namespace Calvinix
 
         private void SetFilter_Clicked(object sender, EventArgs e)
         {
-            if (typeFilter != -1)
+            if (pickerFilter.SelectedIndex != -1)
             {
                 List<EventDetailsModel> typeList = getListFilter(pickerFilter.SelectedIndex);
                 ListViewEvents.ItemsSource = typeList;
@@ -187,8 +188,8 @@ namespace Calvinix
 
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    double val = double.Parse(list[i].Speed);
-                    double maxSpeed = string.IsNullOrEmpty(VelMax.Text) ? 50 : double.Parse(VelMax.Text);
+                    double val = double.Parse(list[i].Speed, CultureInfo.InvariantCulture);
+                    double maxSpeed = double.TryParse((VelMax.Text ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double typed) ? typed : 50;
                     if (val > maxSpeed)
                     {
                         typeFilter.Add(list[i]);

@@ -88,15 +88,18 @@ namespace Calvinix
                 // The preference is read again on every appearance, so a change to OrderMode made
                 // elsewhere takes effect when returning to this page.
                 List<ConfigTable> conf = data.QueryConfigTable();
-                if (conf[0].OrderMode == 0)
+                if (conf.Count > 0)
                 {
-                    CarNotify.IsVisible = true;
-                    CarNotifyTN.IsVisible = false;
-                }
-                else
-                {
-                    CarNotifyTN.IsVisible = true;
-                    CarNotify.IsVisible = false;
+                    if (conf[0].OrderMode == 0)
+                    {
+                        CarNotify.IsVisible = true;
+                        CarNotifyTN.IsVisible = false;
+                    }
+                    else
+                    {
+                        CarNotifyTN.IsVisible = true;
+                        CarNotify.IsVisible = false;
+                    }
                 }
             }
 

@@ -131,13 +131,14 @@ namespace Calvinix
             {
                 try
                 {
-                    // Only the fields in this list are sent. The rf argument is not among them.
+                    // Only the fields in this list are sent.
                     HttpContent content = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>() {
                  new KeyValuePair<string,string>("a",account),
                  new KeyValuePair<string,string>("p",password),
                   new KeyValuePair<string,string>("tk",Token),
                   new KeyValuePair<string,string>("u",user),
                   new KeyValuePair<string,string>("d",device),
+                  new KeyValuePair<string,string>("rf",rf),
                    new KeyValuePair<string,string>("rt",rt),
                  new KeyValuePair<string,string>("l",l.ToString())
                 });

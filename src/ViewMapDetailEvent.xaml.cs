@@ -20,7 +20,7 @@ namespace Calvinix
 
 
             // A null value throws in ComvertLatLng, and non-numeric text throws in double.Parse.
-            posi = new Position(double.Parse(ComvertLatLng(Lat)), double.Parse(ComvertLatLng(Long)));
+            posi = new Position(double.Parse(ComvertLatLng(Lat), System.Globalization.CultureInfo.InvariantCulture), double.Parse(ComvertLatLng(Long), System.Globalization.CultureInfo.InvariantCulture));
             // The label shows the text as received.
             map.Pins.Add(new Pin { Label = Lat + "/" + Long, Position = posi });
             map.MoveToRegion(Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(posi, Distance.FromMeters(1000)), true);

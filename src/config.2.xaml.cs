@@ -415,8 +415,8 @@ namespace Calvinix
             TonosData tonosUser2 = await rest.getDataTonosUser<TonosData>(constant.accountID, constant.userID);
 
             // error is compared as the text "False". Any other value, including different casing,
-            // falls through to defaulTonos.
-            if (tonosUser2.error.Equals("False"))
+            // and a failed request (null reply) fall through to defaulTonos.
+            if (tonosUser2 != null && tonosUser2.error.Equals("False"))
             {
                 if (tonosUser2.Tonos != null && tonosUser2.Tonos.Count > 0)
                 {
@@ -475,8 +475,10 @@ namespace Calvinix
                             // here. The user must then pick a vehicle to see its sounds.
                             if (constant.DeviceList.Count == 1 && constant.DeviceList[0].Device.Equals(tonosUser2.Tonos[i].deviceID))
                             {
-                                // deviceIDUnique receives the description, not the device ID.
+                                // deviceIDUnique receives the description, not the device ID;
+                                // deviceIDSelectTonos the device ID that saving uses.
                                 deviceIDUnique = constant.DeviceList[0].Device_desc;
+                                deviceIDSelectTonos = constant.DeviceList[0].Device;
                                 pickerVehicle1.Text = constant.DeviceList[0].Device_desc;
                                 all_vehicles.IsChecked = false;
                                 vehicle_specific.IsChecked = true;
@@ -550,8 +552,8 @@ namespace Calvinix
             {
                 if (vehicle_specific.IsChecked)
                 {
-                    // deviceIDSelectTonos is set only by picking a vehicle in the sound section.
-                    // Loading a single vehicle in valida_tonos_group does not set it.
+                    // deviceIDSelectTonos is set by picking a vehicle in the sound section, or by
+                    // loading a single vehicle's sounds in valida_tonos_group.
                     if (!String.IsNullOrEmpty(deviceIDSelectTonos))
                     {
                         setTonos();

@@ -93,16 +93,20 @@ namespace Calvinix
                 Consult_event consultEvent = await restClient.getGroupEvent<Consult_event>(constant.userID, constant.accountID, constant.pass, constant.token);
                 if (consultEvent != null){
                     List<DeviceList> tstDevices = new List<DeviceList>();
-                    // The new list takes its count from the server reply but its values from
-                    // constant.DeviceList by the same index, so the reply must not hold more
-                    // entries than that list.
+                    // The new list takes the server reply's vehicles and replaces
+                    // constant.DeviceList, which the pickers of this page read.
                     for (int i = 0; i < consultEvent.DeviceList.Count; i++){
                         tstDevices.Add(new DeviceList
                         {
-                            Device_desc = constant.DeviceList[i].Device_desc,
-                            NumberDev = constant.DeviceList[i].NumberDev
+                            Device = consultEvent.DeviceList[i].Device,
+                            Device_desc = consultEvent.DeviceList[i].Device_desc,
+                            NumberDev = consultEvent.DeviceList[i].NumberDev,
+                            TableName = consultEvent.DeviceList[i].TableName,
+                            Install = consultEvent.DeviceList[i].Install,
+                            Expires = consultEvent.DeviceList[i].Expires
                         });
                     }
+                    constant.DeviceList = tstDevices;
                 }
             }
 
@@ -136,9 +140,8 @@ namespace Calvinix
                 if (reset != null)
                 {
                     string validacion_email = reset.email;
-                    // A null email is not equal to the empty string and would take the success
-                    // branch.
-                    if (validacion_email != "")
+                    // A null email, like an empty one, takes the error branch.
+                    if (!string.IsNullOrEmpty(validacion_email))
                     {
                         await DisplayAlert("", "Se ha enviado a su correo: " + validacion_email + " las instrucciones para seguir con el cambio de la contraseña.", "OK");
 

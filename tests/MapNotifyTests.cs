@@ -218,6 +218,56 @@ namespace Calvinix.Tests
             Assert.Equal((-2.14, -79.86), (pin.Position.Latitude, pin.Position.Longitude));
         }
 
+        [Fact]
+        public async Task Events_filter_keeps_the_list_without_a_type_reads_any_speed_limit_and_dot_decimals_on_a_comma_phone()
+        {
+            await ToMenu(() =>
+            {
+                Report("1", "Bonton Panico", -2.19, -79.88, 60);
+                Report("2", "Llegada", -2.25, -79.87, 6);
+                Report("3", "Bloqueo", -2.14, -79.86, 0);
+            });
+            Assert.True(await Host.WaitFor(() => EventDetails.EDM.Count == 3 && EventDetails.EDM[0].StatusCode_desc == "Bonton Panico"));
+            var page = await StartTests.Open("Eventos");
+            var list = Host.Find<ListView>(page, "ListViewEvents");
+            string Shown() => string.Join(",", ((IEnumerable<EventDetailsModel>)list.ItemsSource).Select(e => e.Device));
+            var picker = Host.Find<Picker>(page, "pickerFilter");
+            var filter = Host.Find<Button>(page, "setFilter");
+
+            // Filtrar again with no type chosen keeps what the last filter showed.
+            Host.OnMain(() => picker.SelectedIndex = 2);
+            Host.Click(filter);
+            Host.Click(filter);
+            Assert.Equal("Camioneta 02", Shown());
+
+            // A speed limit that is no number counts as none (50 km/h); a comma is a decimal point.
+            foreach (var (typed, expected) in new[] { ("abc", "Camion 01"), ("59,5", "Camion 01"), ("60,5", "") })
+            {
+                Host.OnMain(() => { picker.SelectedIndex = 0; Host.Find<Entry>(page, "VelMax").Text = typed; });
+                Host.Click(filter);
+                Assert.Equal(expected, Shown());
+            }
+
+            // On a phone that writes decimals with a comma, the server's dot decimals keep their value.
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            void OnCommaPhone(Action act) => Host.OnMain(() =>
+            {
+                var was = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = comma;
+                try { act(); } finally { System.Globalization.CultureInfo.CurrentCulture = was; }
+            });
+            OnCommaPhone(() => { picker.SelectedIndex = 0; Host.Find<Entry>(page, "VelMax").Text = ""; Host.Click(filter); });
+            Assert.Equal("Camion 01", Shown());
+            Host.OnMain(() => list.NotifyRowTapped(0, null));
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is ShowEventDetailView));
+            OnCommaPhone(() => Host.Click(Host.Find<Button>(Host.CurrentPage, "VerMapa")));
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is ViewMapDetailEvent));
+            var pin = Host.Find<Xamarin.Forms.GoogleMaps.Map>(Host.CurrentPage, "map").Pins.Single();
+            Assert.Equal((-2.19, -79.88), (pin.Position.Latitude, pin.Position.Longitude));
+        }
+
         // The app started again on the same phone: auto-login leads to the map.
         static async Task<Xamarin.Forms.View> NotesAfterRestart()
         {

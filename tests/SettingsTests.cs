@@ -200,6 +200,42 @@ namespace Calvinix.Tests
         }
 
         [Fact]
+        public async Task A_vehicle_added_on_the_server_is_offered_by_the_settings()
+        {
+            Harness.Start();
+            await StartTests.ToMenu();
+            Assert.True(await Host.WaitFor(() => constant.DeviceList?.Count == 3));
+            var store = Harness.Server.Store;
+            lock (store)
+            {
+                store.devices.Add(new TrackingServer.Device { deviceID = "860000000000004", description = "Moto 04", numberDev = "0991110004" });
+                store.SetRules("860000000000004", "grua");
+            }
+            var page = await Select();
+            Pick(page, "pickerVehicle", "Moto 04");
+            Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "Grua").IsChecked));
+        }
+
+        [Fact]
+        public async Task Offline_the_tones_show_every_sound()
+        {
+            Harness.Start();
+            await StartTests.ToMenu();
+            var net = (Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current;
+            Host.OnMain(() => net.IsConnected = false);
+            try
+            {
+                // The admin's saved tones have no tow-truck sound; with no reply every sound is on.
+                var page = await Select();
+                Assert.True(await Host.WaitFor(() => Get<CheckBox>(page, "sonido_grua").IsChecked && Get<CheckBox>(page, "all_vehicles").IsChecked));
+            }
+            finally
+            {
+                Host.OnMain(() => net.IsConnected = true);
+            }
+        }
+
+        [Fact]
         public async Task New_password_row_changes_it_on_the_server_and_in_the_stored_login()
         {
             var page = await OpenSettings();

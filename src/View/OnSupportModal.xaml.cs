@@ -80,7 +80,7 @@ namespace Calvinix.View
             }
         }
 
-        private void llamar_Clicked(object sender, EventArgs e)
+        private async void llamar_Clicked(object sender, EventArgs e)
         {
 
             try
@@ -94,10 +94,12 @@ namespace Calvinix.View
             catch (FeatureNotSupportedException ex)
             {
                 // Phone dialer is not supported on this device.
+                await DisplayAlert("Error", ex.Message, "OK");
             }
             catch (Exception ex)
             {
                 // Other error has occurred.
+                await DisplayAlert("Error", ex.Message, "OK");
             }
 
         }

@@ -32,9 +32,9 @@ namespace Calvinix.View.Login
                 if (result != null)
                 {
                     string email = result.email;
-                    // An empty email in the reply is treated as an address that is unregistered or
-                    // inactive.
-                    if (email != "")
+                    // An empty or missing email in the reply is treated as an address that is
+                    // unregistered or inactive.
+                    if (!String.IsNullOrEmpty(email))
                     {
                         await DisplayAlert("", "Se ha enviado a su correo: " + email + " las instrucciones para seguir con el cambio de la contraseña.", "OK");
                     }
