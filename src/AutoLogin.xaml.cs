@@ -310,12 +310,13 @@ namespace Calvinix
                                             data.InsertMessageListNotify(notify);
                                             if (messages[i].vehiculo.Equals(constant.MessageView))
                                             {
-                                                MessageListNotify.MessageList.Insert(0, new MessageViewModel() {
+                                                MessageViewModel item = new MessageViewModel() {
                                                     Title = constant.getDeviceDescription(messages[i].vehiculo),
                                                     IsIncoming = (messages[i].viewState == "0" ? true : false),
                                                     Text = messages[i].body,
                                                     NumberNotifi = messages[i].phoneNumber,
-                                                });
+                                                };
+                                                Device.BeginInvokeOnMainThread(() => MessageListNotify.MessageList.Insert(0, item));
                                             }
                                             // notifi counts unread messages inserted so far in
                                             // this batch, so once one is unread the menu stays
@@ -332,8 +333,11 @@ namespace Calvinix
                                         }
                                     }
                                     // When the reply holds no messages, timeLast stays 0 and the
-                                    // saved time is reset to the Unix epoch.
-                                    ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                                    // saved time is kept.
+                                    if (timeLast > 0)
+                                    {
+                                        ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                                    }
                                 }
                             }
                         }

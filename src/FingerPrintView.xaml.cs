@@ -65,8 +65,7 @@ namespace Calvinix
                 var result =
                     await CrossFingerprint.Current.AuthenticateAsync(request);
 
-                // When authentication fails, this page is replaced with the PIN login; when no
-                // fingerprint is available, only an alert is shown and the page stays.
+                // When authentication fails, this page is replaced with the PIN login.
                 if (result.Authenticated)
                 {
                     Entrar();
@@ -83,6 +82,8 @@ namespace Calvinix
             else
             {
                 await DisplayAlert("Mensaje", "no tiene acceso a la huella", "Ok");
+                Navigation.InsertPageBefore(new PINLogin() { BackgroundColor = Color.Black }, this);
+                await Navigation.PopAsync();
             }
         }
 
@@ -170,13 +171,14 @@ namespace Calvinix
                                     data.InsertMessageListNotify(notify);
                                     if (messages[i].vehiculo.Equals(constant.MessageView))
                                     {
-                                        MessageListNotify.MessageList.Insert(0, new MessageViewModel()
+                                        MessageViewModel item = new MessageViewModel()
                                         {
                                             Title = constant.getDeviceDescription(messages[i].vehiculo),
                                             IsIncoming = (messages[i].viewState == "0" ? true : false),
                                             Text = messages[i].body,
                                             NumberNotifi = messages[i].phoneNumber,
-                                        });
+                                        };
+                                        Device.BeginInvokeOnMainThread(() => MessageListNotify.MessageList.Insert(0, item));
                                     }
                                     if (notifi > 0)
                                     {
@@ -190,8 +192,11 @@ namespace Calvinix
                                 }
                             }
                             // When the message list is empty, timeLast stays 0 and the saved time
-                            // becomes the Unix epoch.
-                            ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                            // is kept.
+                            if (timeLast > 0)
+                            {
+                                ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                            }
                         }
                     }
                     
@@ -303,7 +308,7 @@ namespace Calvinix
                             Pin = 1234,
                             LoginPin = "False",
                             Last = "grupo",
-                            LastFecha = DateTime.Now.ToString("yyy/mm/dd"),
+                            LastFecha = DateTime.Now.ToString("yyyy/MM/dd"),
                             CantEvent = 100,
                             SecondsRefresh = 60,
                             AsceDesce = 0,

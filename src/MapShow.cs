@@ -281,8 +281,6 @@ namespace Calvinix
                     Consult_event consult = await client.getGroupEvent<Consult_event>(constant.userID, constant.accountID, constant.pass, constant.token);
                     if (consult != null)
                     {
-                        // A non-null consult with an empty DeviceList throws on DeviceList[0] in
-                        // the else branch.
                         int size = consult.DeviceList.Count;
 
                         if (consult.DeviceList.Count > 1)
@@ -311,7 +309,7 @@ namespace Calvinix
                                 }
                             }
                         }
-                        else
+                        else if (consult.DeviceList.Count == 1)
                         {
                             // With one device and an empty NumberDev, dev_num stays empty and gets
                             // no trailing fixed pair, unlike the multi-device path.
@@ -446,9 +444,7 @@ namespace Calvinix
                     // ones included.
                     lastNotifi = await client.getNewNotificationsTime<notif>(constant.accountID, constant.userID, devices);
 
-                    // If notification is null this dereference throws, and the exception stays
-                    // inside the lambda.
-                    if (lastNotifi != null && notification.message != null)
+                    if (lastNotifi != null && notification != null && notification.message != null)
                     {
                         if (notification.message != null)
                         {
@@ -520,7 +516,7 @@ namespace Calvinix
                                 }
                             }
                         }
-                        else
+                        else if (consult.DeviceList.Count == 1)
                         {                            
                             if (consult.DeviceList[0].NumberDev != "")
                             {
@@ -530,7 +526,7 @@ namespace Calvinix
                     }
 
                     // timeLast starts at 0. If the server returns an empty list, lastTimeNotifi is
-                    // reset to the epoch, and the next call requests everything.
+                    // kept, so the next call asks from the same time.
                     long timeLast = 0;
 
                     notif notification;
@@ -622,7 +618,10 @@ namespace Calvinix
 
                                 // The newest creationTime seen in this response becomes the start
                                 // of the next request.
-                                ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                                if (timeLast > 0)
+                                {
+                                    ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                                }
                             }
                         }
                     }

@@ -72,7 +72,7 @@ namespace Calvinix
                                 Pin =  1234,
                                 LoginPin = "False",                             
                                 Last = "grupo",
-                                LastFecha =  DateTime.Now.ToString("yyy/mm/dd"),
+                                LastFecha =  DateTime.Now.ToString("yyyy/MM/dd"),
                                 CantEvent = 100,
                                 SecondsRefresh = 60,
                                 AsceDesce =0,
@@ -107,10 +107,10 @@ namespace Calvinix
 
                             }
                             delKey del = await _restClient.delToken<delKey>(constant.token);
-
-                            // Unlike delk above, del is not null-checked, so a null response
-                            // throws inside this lambda before the page switch.
-                            bool resu = del.msg.Contains("Delete");
+                            if (del != null)
+                            {
+                                bool resu = del.msg.Contains("Delete");
+                            }
                             // Clearing the selection lets the same entry fire ItemSelected again
                             // if it is tapped next time.
                             ListMenu.SelectedItem = null;

@@ -132,13 +132,14 @@ namespace Calvinix
                                     //refresh listmessage si el vehiculo que esta chequeando es el mismo que llega la notifi
                                     if (listNotification.message[i].vehiculo.Equals(constant.MessageView))
                                     {
-                                        MessageListNotify.MessageList.Insert(0, new MessageViewModel
+                                        MessageViewModel item = new MessageViewModel
                                         {
                                             Title = constant.getDeviceDescription(listNotification.message[i].vehiculo),
                                             IsIncoming = listNotification.message[i].viewState == "0" ? true : false,
                                             Text = listNotification.message[i].body,
                                             NumberNotifi = listNotification.message[i].phoneNumber
-                                        });
+                                        };
+                                        Device.BeginInvokeOnMainThread(() => MessageListNotify.MessageList.Insert(0, item));
                                     }
 
                                     if (cant > 0)
@@ -152,7 +153,10 @@ namespace Calvinix
                                 }
                             }
 
-                            ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                            if (timeLast > 0)
+                            {
+                                ConfigTableModel.lastTimeNotifi = timeTools.ConvertFromUnixTimestamp(timeLast);
+                            }
                         }
                     }
                 }

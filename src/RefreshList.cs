@@ -98,7 +98,7 @@ namespace Calvinix
                         {
                         ListNotiTNTable value = new ListNotiTNTable()
                         {
-                            TitleChat = "Encendido/Apago de Vehículo",
+                            TitleChat = "Encendido/Apago de Vehiculo",
                             Badges = "true",
                             Count = 1,
                             PhoneNumber = "Eventos de ignición de sus vehículos"
@@ -142,7 +142,7 @@ namespace Calvinix
                         {
                         ListNotiTNTable value = new ListNotiTNTable()
                         {
-                            TitleChat = "Boton Pánico",
+                            TitleChat = "Boton Panico",
                             Badges = "true",
                             Count = 1,
                             PhoneNumber = "Eventos de alerta emergente"
@@ -203,6 +203,10 @@ namespace Calvinix
                             PhoneNumber = "Avisos generales o alertas por inicio de sesion"
                         };
                         dbHandle.addNewItemListTN(value);
+                        }
+                        if (type < 10)
+                        {
+                            ListaNotify.Add(new ChatList() { TitleChat = TitleChat, badges = true, Count = "1", NumberPhone = getNotiTypeDescripcion(type) });
                         }
                     }
                 }

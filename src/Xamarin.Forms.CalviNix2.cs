@@ -82,7 +82,7 @@ namespace Calvinix {
 									Pin = 1234,
 									LoginPin = "False",
 									Last = "grupo",
-									LastFecha = global::System.DateTime.Now.ToString("yyy/mm/dd"),
+									LastFecha = global::System.DateTime.Now.ToString("yyyy/MM/dd"),
 									CantEvent = 100,
 									SecondsRefresh = 60,
 									AsceDesce = 0,

@@ -329,7 +329,7 @@ namespace Calvinix.Interface
         public List<ListMessageTable> QueryVerifiTrue()
         {
 
-            return cnn.Query<ListMessageTable>("SELECT * FROM ListMessageTable WHERE ");
+            return cnn.Query<ListMessageTable>("SELECT * FROM ListMessageTable WHERE IsIncoming = ?", true);
 
         }
 
