@@ -218,6 +218,65 @@ namespace Calvinix.Tests
             Assert.Equal((-2.14, -79.86), (pin.Position.Latitude, pin.Position.Longitude));
         }
 
+        static List<double> Since() { lock (Store) return Store.Since.ToList(); }
+
+        static void Push() => MapShow.OneSignal.RaiseNotificationReceived(new Com.OneSignal.Abstractions.OSNotification());
+
+        [Fact]
+        public async Task Map_sync_ends_with_no_vehicles_and_after_an_unanswered_notification_request()
+        {
+            // An account with no vehicle.
+            await ToMenu(() => { lock (Store) Store.devices.Clear(); });
+            Assert.Empty(constant.DeviceList);
+
+            // The first request for the vehicles' notifications gets no answer, the second does.
+            await ToMenu(() => { lock (Store) Store.Unanswered = 1; });
+            Assert.Empty(Stored());
+        }
+
+        [Fact]
+        public async Task A_push_or_a_start_with_nothing_new_asks_again_from_the_last_message()
+        {
+            await ToMenu();
+            Assert.True(await Synced());
+            double last = Messages()[0].creationTime;
+            // Nothing new: the map page's fetch on each push asks from the newest message.
+            Push();
+            Assert.True(await Host.WaitFor(() => Since().Count == 1));
+            Push();
+            Assert.True(await Host.WaitFor(() => Since().Count == 2));
+
+            // A push while the automatic sign-in runs, then the map page's first fetch.
+            Harness.Start(fresh: false);
+            Push();
+            Assert.True(await Host.WaitFor(() => Since().Count == 4, 30000));
+            Assert.Equal(new[] { last, last, last, last }, Since());
+        }
+
+        [Fact]
+        public async Task After_auto_login_alerts_of_a_type_with_no_thread_make_one_thread_counting_them()
+        {
+            // No engine or panic message yet, so the automatic sign-in keeps no thread for them.
+            await ToMenu(() => { lock (Store) Store.messages.RemoveAll(m => Store.TypeOf(m.body) == 0 || Store.TypeOf(m.body) == 4); });
+            Assert.True(await Synced());
+            Harness.Start(fresh: false);
+            Assert.True(await Host.WaitFor(() => Host.CurrentPage is MapShow, 30000));
+            map = (MapShow)Host.CurrentPage;
+            await Host.WaitFor(() => Store.Now() > Messages()[0].creationTime);
+            lock (Store)
+            {
+                Store.AddMessage("860000000000001", "Camion 01: Motor encendido en Puerto");
+                Store.AddMessage("860000000000002", "Camioneta 02: Motor apagado en Bodega");
+                Store.AddMessage("860000000000003", "Alerta Boton Panico activado en Auto 03");
+                Store.AddMessage("860000000000003", "Alerta Boton Panico activado de nuevo en Auto 03");
+            }
+            Push();
+            Assert.True(await Synced());
+            Assert.Equal(2, Badge("ListNotiTNTable", "Encendido/Apago de Vehiculo"));
+            Assert.Equal(2, Badge("ListNotiTNTable", "Boton Panico"));
+            Assert.Single(ListaChatTN.chatlist, c => c.TitleChat == "Boton Panico");
+        }
+
         // The app started again on the same phone: auto-login leads to the map.
         static async Task<Xamarin.Forms.View> NotesAfterRestart()
         {

@@ -201,5 +201,40 @@ namespace Calvinix.Tests
             Assert.Equal("user", Assert.Single(Rows<LoginDataTable>()).UserID);
             Assert.Equal(11, Rows<ListNotiTNTable>().Count);
         }
+
+        [Fact]
+        public async Task No_fingerprint_sensor_leads_to_the_pin_and_an_offline_logout_to_login_with_today_stored()
+        {
+            Harness.Start();
+            await StartTests.ToMenu();
+            string today = DateTime.Now.ToString("yyyy/MM/dd");
+            Assert.Equal(today, Assert.Single(Rows<ConfigTable>()).LastFecha);
+
+            ConfigTableModel.SwitchFinger = true;
+            ConfigTableModel.PinDefined = true;
+            var sensor = (Plugin.Fingerprint.FingerprintImplementation)Plugin.Fingerprint.CrossFingerprint.Current;
+            var net = (Plugin.Connectivity.ConnectivityImplementation)Plugin.Connectivity.CrossConnectivity.Current;
+            sensor.Available = false;
+            try
+            {
+                Harness.Start(fresh: false);
+                Assert.True(await Host.WaitFor(() => Alert("no tiene acceso a la huella")));
+                Host.Answer("Ok");
+                Assert.True(await Host.WaitFor(() => Top is PINLogin));
+                foreach (var key in new[] { "Uno", "Dos", "Tres", "Cuatro" })
+                    Host.Click(Host.Find<Button>(Top, key));
+                Assert.True(await Host.WaitFor(() => Top is Menu && Titles((Menu)Top).Contains("Salir")));
+
+                // Offline the token can't be deleted on the server; the logout still ends on Login.
+                Host.OnMain(() => net.IsConnected = false);
+                var menu = (Menu)Top;
+                Host.OnMain(() => MenuList(menu).NotifyRowTapped(Titles(menu).IndexOf("Salir"), null));
+                Assert.True(await Host.WaitFor(() => Alert("desea salir")));
+                Host.Answer("Si");
+                Assert.True(await Host.WaitFor(() => Top is Login));
+                Assert.Equal(today, Assert.Single(Rows<ConfigTable>()).LastFecha);
+            }
+            finally { sensor.Available = true; ConfigTableModel.SwitchFinger = false; Host.OnMain(() => net.IsConnected = true); }
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Fingerprint package, which no registry here serves. This machine has no
 // fingerprint sensor: the stand-in reports one and accepts the finger, unless a test sets
-// FingerprintImplementation.Authenticates to false.
+// FingerprintImplementation.Authenticates (or Available, for no sensor) to false.
 using System.Threading.Tasks;
 using Plugin.Fingerprint.Abstractions;
 
@@ -30,8 +30,9 @@ namespace Plugin.Fingerprint
     public class FingerprintImplementation : IFingerprint
     {
         public bool Authenticates { get; set; } = true;
+        public bool Available { get; set; } = true;
 
-        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(true);
+        public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(Available);
 
         public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration config)
         {

@@ -187,6 +187,7 @@ namespace TrackingServer
             {
                 var u = st.UserOf(F(f, "accountID"), F(f, "userID"));
                 if (u == null) return Results.NotFound();
+                if (st.Unanswered > 0) { st.Unanswered--; return Results.StatusCode(503); }
                 var wanted = F(f, "devices").Split(',', StringSplitOptions.TrimEntries).ToHashSet();
                 return Messages(st.MessagesOf(u).Where(m => wanted.Contains(m.vehiculo)));
             });
@@ -195,7 +196,10 @@ namespace TrackingServer
                 var u = st.UserOf(F(f, "accountID"), F(f, "userID"));
                 if (u == null) return Results.NotFound();
                 double.TryParse(F(f, "timestamp"), NumberStyles.Float, Inv, out double since);
-                return Messages(st.MessagesOf(u).Where(m => m.creationTime > since));
+                st.Since.Add(since);
+                // Nothing newer is no error: an empty list.
+                var newer = st.MessagesOf(u).Where(m => m.creationTime > since).ToList();
+                return newer.Count > 0 ? Messages(newer) : Ok(new { error = "false", message = newer });
             });
             Post("/ARF/setNewNotificationsOp.php", f =>
             {

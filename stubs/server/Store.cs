@@ -61,6 +61,10 @@ namespace TrackingServer
         public List<Mail> Mails = new();
         public List<Renewal> Renewals = new();
         public HashSet<string> AlertsAccepted = new();
+        // The times the app asked for newer notifications from, and how many requests for the
+        // notifications of its vehicles still get no answer (a busy server).
+        public List<double> Since = new();
+        public int Unanswered;
         int nextId = 5000;
 
         public static Store Load(string path)
