@@ -172,10 +172,9 @@ namespace Calvinix.Tests
             Assert.Empty(Stored("Type = 5"));
         }
 
-        [Fact]
-        public async Task Events_page_lists_sorts_filters_and_opens_an_event_and_its_place()
+        // Each vehicle's last event, as the map loads them for the events page; then that page.
+        static async Task<Page> OpenEvents()
         {
-            // Each vehicle's last event, as the map loads them for the events page.
             await ToMenu(() =>
             {
                 Report("1", "Bonton Panico", -2.19, -79.88, 60);
@@ -183,7 +182,13 @@ namespace Calvinix.Tests
                 Report("3", "Bloqueo", -2.14, -79.86, 0);
             });
             Assert.True(await Host.WaitFor(() => EventDetails.EDM.Count == 3 && EventDetails.EDM[0].StatusCode_desc == "Bonton Panico"));
-            var page = await StartTests.Open("Eventos");
+            return await StartTests.Open("Eventos");
+        }
+
+        [Fact]
+        public async Task Events_page_lists_sorts_filters_and_opens_an_event_and_its_place()
+        {
+            var page = await OpenEvents();
             Assert.Equal("TODOS", page.Title);
             var list = Host.Find<ListView>(page, "ListViewEvents");
             string Shown() => string.Join(",", ((IEnumerable<EventDetailsModel>)list.ItemsSource).Select(e => e.Device));
@@ -221,14 +226,7 @@ namespace Calvinix.Tests
         [Fact]
         public async Task Events_filter_keeps_the_list_without_a_type_reads_any_speed_limit_and_dot_decimals_on_a_comma_phone()
         {
-            await ToMenu(() =>
-            {
-                Report("1", "Bonton Panico", -2.19, -79.88, 60);
-                Report("2", "Llegada", -2.25, -79.87, 6);
-                Report("3", "Bloqueo", -2.14, -79.86, 0);
-            });
-            Assert.True(await Host.WaitFor(() => EventDetails.EDM.Count == 3 && EventDetails.EDM[0].StatusCode_desc == "Bonton Panico"));
-            var page = await StartTests.Open("Eventos");
+            var page = await OpenEvents();
             var list = Host.Find<ListView>(page, "ListViewEvents");
             string Shown() => string.Join(",", ((IEnumerable<EventDetailsModel>)list.ItemsSource).Select(e => e.Device));
             var picker = Host.Find<Picker>(page, "pickerFilter");
