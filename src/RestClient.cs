@@ -28,7 +28,7 @@ namespace Calvinix
         {
             // The client is created only on first construction, so later instances never replace a
             // client that is already in use.
-            if (!(client != null))
+            if (client == null)
             {
                 client = new HttpClient();
             }
