@@ -16,7 +16,7 @@ namespace Calvinix
     /// </summary>
     public class RestClient
     {
-        public static TimeSpan HTTP_TIMESTAMP = TimeSpan.FromSeconds(10);
+        public static TimeSpan HTTP_TIMEOUT = TimeSpan.FromSeconds(10);
         public static string Host = "tracking.example";
         /// <summary>
         /// This client is static and shared by every RestClient instance. The constructor only
