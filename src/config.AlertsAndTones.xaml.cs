@@ -412,26 +412,26 @@ namespace Calvinix
         {
             cleanChekedTonos();
             RestClient rest = new RestClient();
-            TonosData tonosUser2 = await rest.getDataTonosUser<TonosData>(constant.accountID, constant.userID);
+            TonosData tonosUser = await rest.getDataTonosUser<TonosData>(constant.accountID, constant.userID);
 
             // error is compared as the text "False". Any other value, including different casing,
             // and a failed request (null reply) fall through to defaulTonos.
-            if (tonosUser2 != null && tonosUser2.error.Equals("False"))
+            if (tonosUser != null && tonosUser.error.Equals("False"))
             {
-                if (tonosUser2.Tonos != null && tonosUser2.Tonos.Count > 0)
+                if (tonosUser.Tonos != null && tonosUser.Tonos.Count > 0)
                 {
-                    for (int i = 0; i < tonosUser2.Tonos.Count; i++)
+                    for (int i = 0; i < tonosUser.Tonos.Count; i++)
                     {
                         // Entries are applied in order, and the boxes are only ever set to true.
                         // If several entries match, their sounds add up, and the radio state
                         // follows the last matching entry.
-                        if (tonosUser2.Tonos[i].deviceID.Equals("all"))
+                        if (tonosUser.Tonos[i].deviceID.Equals("all"))
                         {
                             all_vehicles.IsChecked = true;
                             vehicle_specific.IsChecked = false;
                             // Here string_tonos is split directly, without stripping brackets or
                             // quotes. This works because matching is by substring.
-                            string[] myconfig = tonosUser2.Tonos[i].string_tonos.ToString().Split(',');
+                            string[] myconfig = tonosUser.Tonos[i].string_tonos.Split(',');
                             for (int j = 0; j < myconfig.Length; j++)
                             {
                                 if (myconfig[j].Contains("encendido"))
@@ -473,7 +473,7 @@ namespace Calvinix
                         {
                             // With more than one vehicle, device-specific entries are ignored
                             // here. The user must then pick a vehicle to see its sounds.
-                            if (constant.DeviceList.Count == 1 && constant.DeviceList[0].Device.Equals(tonosUser2.Tonos[i].deviceID))
+                            if (constant.DeviceList.Count == 1 && constant.DeviceList[0].Device.Equals(tonosUser.Tonos[i].deviceID))
                             {
                                 // deviceIDUnique receives the description, not the device ID;
                                 // deviceIDSelectTonos the device ID that saving uses.
@@ -482,7 +482,7 @@ namespace Calvinix
                                 pickerVehicle1.Text = constant.DeviceList[0].Device_desc;
                                 all_vehicles.IsChecked = false;
                                 vehicle_specific.IsChecked = true;
-                                string[] myconfig = tonosUser2.Tonos[i].string_tonos.ToString().Split(',');
+                                string[] myconfig = tonosUser.Tonos[i].string_tonos.Split(',');
                                 for (int j = 0; j < myconfig.Length; j++)
                                 {
                                     if (myconfig[j].Contains("encendido"))

@@ -53,10 +53,8 @@ namespace Calvinix
                 // Default label, overwritten below from orderEventDetail once the table has been
                 // read.
                 pickerOrderEvent.Text = "Desde el evento mas reciente";
-                int valCant_event = stacklist[0].CantEvent;
-                selected_opt.Text = valCant_event.ToString();
-                int valSeconds = stacklist[0].SecondsRefresh;
-                selected_opt_time.Text = valSeconds.ToString();
+                selected_opt.Text = stacklist[0].CantEvent.ToString();
+                selected_opt_time.Text = stacklist[0].SecondsRefresh.ToString();
 
                 // Values other than 0 and 1 leave the label unchanged from its previous text.
                 if (stacklist[0].AsceDesce == 0)
