@@ -43,8 +43,8 @@ namespace Calvinix
                 {
                     if (resp)
                     {
-                        RestClient resultado = new RestClient();
-                        var returnt = await resultado.delToken<delKey>(item.Token);
+                        RestClient rest = new RestClient();
+                        var returnt = await rest.delToken<delKey>(item.Token);
                         // The list is reloaded only when the server's reply contains "Delete".
                         if (returnt.msg.Contains("Delete"))
                         {
@@ -63,8 +63,8 @@ namespace Calvinix
             // this method returns before the list is filled.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                RestClient resultado = new RestClient();
-                SesionID returnt = await resultado.getSesionNew<SesionID>(constant.userID, constant.accountID);
+                RestClient rest = new RestClient();
+                SesionID returnt = await rest.getSesionNew<SesionID>(constant.userID, constant.accountID);
                 if (returnt != null)
                 {
                     List<Sesion> sesions = new List<Sesion>();
