@@ -181,18 +181,18 @@ namespace Calvinix
 
         public List<EventDetailsModel> getListFilter(int tipo)
         {
-            List<EventDetailsModel> typeFilter = new List<EventDetailsModel>();
+            List<EventDetailsModel> filtered = new List<EventDetailsModel>();
             if (tipo == 0)
             {
                 var list = EventDetails.EDM;
 
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    double val = double.Parse(list[i].Speed, CultureInfo.InvariantCulture);
+                    double speed = double.Parse(list[i].Speed, CultureInfo.InvariantCulture);
                     double maxSpeed = double.TryParse((VelMax.Text ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double typed) ? typed : 50;
-                    if (val > maxSpeed)
+                    if (speed > maxSpeed)
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
@@ -202,10 +202,10 @@ namespace Calvinix
 
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    string val = list[i].StatusCode_desc;
-                    if (val.Equals("Motor apagado") || val.Equals("Motor encendido"))
+                    string status = list[i].StatusCode_desc;
+                    if (status.Equals("Motor apagado") || status.Equals("Motor encendido"))
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
@@ -215,10 +215,10 @@ namespace Calvinix
 
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    string val = list[i].StatusCode_desc;
-                    if (val.Equals("Llegada") || val.Equals("Salida"))
+                    string status = list[i].StatusCode_desc;
+                    if (status.Equals("Llegada") || status.Equals("Salida"))
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace Calvinix
                 {
                     if (list[i].StatusCode_desc.Equals("Bonton Panico"))
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
@@ -242,7 +242,7 @@ namespace Calvinix
                 {
                     if (list[i].StatusCode_desc.Equals("Notificar"))
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
@@ -252,14 +252,14 @@ namespace Calvinix
 
                 for (int i = 0; i < list.Count(); i++)
                 {
-                    string val = list[i].StatusCode_desc;
-                    if (val.Equals("Bloqueo") || val.Equals("Desbloqueo"))
+                    string status = list[i].StatusCode_desc;
+                    if (status.Equals("Bloqueo") || status.Equals("Desbloqueo"))
                     {
-                        typeFilter.Add(list[i]);
+                        filtered.Add(list[i]);
                     }
                 }
             }
-            return typeFilter;
+            return filtered;
         }
 
         void EstadoTapGestureRecognizer_Tapped(object sender, System.EventArgs e)
