@@ -249,16 +249,16 @@ namespace Calvinix
                     if (x != "")
                     {
                         var datos = x.Split('=');
-                        var phone = datos[0];
-                        var title = datos[1];
+                        var title = datos[0];
+                        var phone = datos[1];
                         var TitleChat = "";
-                        if (phone.Equals("999999999999999"))
+                        if (title.Equals("999999999999999"))
                         {
                             TitleChat = "Avisos Generales";
                         }
                         else
                         {
-                            TitleChat = phone;
+                            TitleChat = title;
                         }
                         using (LocalCrudCnn dbHandle = new LocalCrudCnn())
                         {
@@ -269,7 +269,7 @@ namespace Calvinix
                                     ListaNotify.Add(new ChatList()
                                     {
                                         TitleChat = TitleChat,
-                                        NumberPhone = title,
+                                        NumberPhone = phone,
                                         Count = "0",
                                         badges = false
                                     });
@@ -278,7 +278,7 @@ namespace Calvinix
                                     ListNotiTable model = new ListNotiTable()
                                     {
                                         TitleChat = TitleChat,
-                                        PhoneNumber = title,
+                                        PhoneNumber = phone,
                                         Count = 0,
                                         Badges = "false"
                                     };
