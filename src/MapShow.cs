@@ -159,11 +159,11 @@ namespace Calvinix
                     {
                         if (data_release.Count > 0)
                         {
-                            int datalogin = int.Parse(data_release[0].Version.Replace(".", ""));
+                            int stored_version = int.Parse(data_release[0].Version.Replace(".", ""));
 
                             // Notes show only when the running version is newer than the stored
                             // one and the stored row is still unseen.
-                            if (sum_version > datalogin && data_release[0].View_release.Equals("False"))
+                            if (sum_version > stored_version && data_release[0].View_release.Equals("False"))
                             {
                                 notes_release_version.IsVisible = true;
                             }
