@@ -1,29 +1,39 @@
+using System;
+using System.Collections.Generic;
+using Calvinix.Interface;
+using CalviNix.Model;
+using Microsoft.AppCenter.Analytics;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace Calvinix {
 	
 	
 	/// <summary>
 	/// Login
 	/// </summary>
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class Login : global::Xamarin.Forms.ContentPage {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Login : ContentPage {
 		
 		public static string id;
 		
 		public Login() {
-			this.InitializeComponent();
-			global::Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
+			InitializeComponent();
+			NavigationPage.SetHasNavigationBar(this, false);
 			constant.IsUserLoggdIn = false;
 			LocalNotify.notifi = Com.OneSignal.OneSignal.Current.StartInit("YOUR_ONESIGNAL_APP_ID");
 			LocalNotify.notifi.InFocusDisplaying(Com.OneSignal.Abstractions.OSInFocusDisplayOption.Notification).EndInit();
-			Com.OneSignal.OneSignal.Current.IdsAvailable(this.IdsAvailable);
+			Com.OneSignal.OneSignal.Current.IdsAvailable(IdsAvailable);
 			LocalNotify.vibrate = Plugin.Vibrate.CrossVibrate.Current;
 			Plugin.Connectivity.Abstractions.IConnectivity connect = Plugin.Connectivity.CrossConnectivity.Current;
 			constant.isConnect = connect.IsConnected;
 			constant.initLogin = true;
-			connect.ConnectivityChanged += this.Connect_ConnectivityChanged;
+			connect.ConnectivityChanged += Connect_ConnectivityChanged;
 			LocalNotify.notifi.HandleNotificationOpened(notificacion =>
 			{
-				this.OpenNotifi(notificacion);
+				OpenNotifi(notificacion);
 			});
 		}
 		
@@ -39,24 +49,24 @@ namespace Calvinix {
 			id = userID;
 		}
 		
-		private async void login_button_Clicked(object sender, global::System.EventArgs e) {
+		private async void login_button_Clicked(object sender, EventArgs e) {
 			if (constant.isConnect) {
-				if ((string.IsNullOrEmpty(correo_txt.Text) || string.IsNullOrEmpty(password_txt.Text))) {
-					await this.DisplayAlert("Alerta", "Tiene que completar los datos para poder ingresar", "Aceptar");
+				if (string.IsNullOrEmpty(correo_txt.Text) || string.IsNullOrEmpty(password_txt.Text)) {
+					await DisplayAlert("Alerta", "Tiene que completar los datos para poder ingresar", "Aceptar");
 				}
 				else {
 					loginactivity.IsVisible = true;
 					loginactivity.IsRunning = true;
 					login_button.IsEnabled = false;
-					global::Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+					Device.BeginInvokeOnMainThread(async () =>
 					{
 						RestClient client = new RestClient();
-						resultAPI login = await client.postLoginNewFormat<resultAPI>(correo_txt.Text.Trim(), password_txt.Text.Trim(), global::Xamarin.Forms.Device.RuntimePlatform, global::Xamarin.Forms.DependencyService.Get<Calvinix.Interface.IgetVersion>().GetVersion(), global::Xamarin.Essentials.DeviceInfo.Model, global::Xamarin.Essentials.DeviceInfo.VersionString);
-						if ((login != null)) {
+						resultAPI login = await client.postLoginNewFormat<resultAPI>(correo_txt.Text.Trim(), password_txt.Text.Trim(), Device.RuntimePlatform, DependencyService.Get<IgetVersion>().GetVersion(), DeviceInfo.Model, DeviceInfo.VersionString);
+						if (login != null) {
 							string error = login.error;
-							if ((error.Equals("False") 
-										|| (error.Equals("FALSE") 
-										|| error.Equals("false")))) {
+							if (error.Equals("False") 
+										|| error.Equals("FALSE") 
+										|| error.Equals("false")) {
 								constant.id = id;
 								constant.userID = login.userID;
 								constant.accountID = login.accountID;
@@ -76,31 +86,31 @@ namespace Calvinix {
 									IsLogin = "False",
 									ID = id
 								};
-								global::CalviNix.Model.ConfigTable config = new global::CalviNix.Model.ConfigTable() {
+								ConfigTable config = new ConfigTable() {
 									AccountID = login.accountID,
 									AutoLogin = "True",
 									Pin = 1234,
 									LoginPin = "False",
 									Last = "grupo",
-									LastFecha = global::System.DateTime.Now.ToString("yyyy/MM/dd"),
+									LastFecha = DateTime.Now.ToString("yyyy/MM/dd"),
 									CantEvent = 100,
 									SecondsRefresh = 60,
 									AsceDesce = 0,
 									OrderMode = 0,
 									ShowMessage = true
 								};
-								using (global::Calvinix.Interface.LocalCrudCnn cnn = new global::Calvinix.Interface.LocalCrudCnn()) {
-									global::System.Collections.Generic.List<LoginDataTable> list = cnn.QueryLoginData();
-									if ((list != null)) {
-										if ((list.Count > 0)) {
+								using (LocalCrudCnn cnn = new LocalCrudCnn()) {
+									List<LoginDataTable> list = cnn.QueryLoginData();
+									if (list != null) {
+										if (list.Count > 0) {
 											if (!correo_txt.Text.Equals(list[0].Mail)) {
-												global::System.Collections.Generic.List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
-												if ((notify.Count == 0)) {
+												List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
+												if (notify.Count == 0) {
 													cnn.addnewList();
-													global::System.Collections.Generic.List<ListMessageTable> msgCache = cnn.getListMessage();
+													List<ListMessageTable> msgCache = cnn.getListMessage();
 													cnn.DelMessageAll();
-													if ((msgCache.Count > 0)) {
-														for (int i = 0; (i < msgCache.Count); i = (i + 1)) {
+													if (msgCache.Count > 0) {
+														for (int i = 0; i < msgCache.Count; i++) {
 															ListMessageTable msg = new ListMessageTable();
 															msg.IdNotifi = msgCache[i].IdNotifi;
 															msg.IsIncoming = msgCache[i].IsIncoming;
@@ -120,13 +130,13 @@ namespace Calvinix {
 												cnn.DelReleaseDataTable();
 											}
 											else {
-												global::System.Collections.Generic.List<ListNotiTNTable> notify_1 = cnn.QueryNotifiTN();
-												if ((notify_1.Count == 0)) {
+												List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
+												if (notify.Count == 0) {
 													cnn.addnewList();
-													global::System.Collections.Generic.List<ListMessageTable> msgCache = cnn.getListMessage();
+													List<ListMessageTable> msgCache = cnn.getListMessage();
 													cnn.DelMessageAll();
-													if ((msgCache.Count > 0)) {
-														for (int i = 0; (i < msgCache.Count); i = (i + 1)) {
+													if (msgCache.Count > 0) {
+														for (int i = 0; i < msgCache.Count; i++) {
 															ListMessageTable msg = new ListMessageTable();
 															msg.IdNotifi = msgCache[i].IdNotifi;
 															msg.IsIncoming = msgCache[i].IsIncoming;
@@ -147,13 +157,13 @@ namespace Calvinix {
 											}
 										}
 										else {
-											global::System.Collections.Generic.List<ListNotiTNTable> notify_2 = cnn.QueryNotifiTN();
-											if ((notify_2.Count == 0)) {
+											List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
+											if (notify.Count == 0) {
 												cnn.addnewList();
-												global::System.Collections.Generic.List<ListMessageTable> msgCache = cnn.getListMessage();
+												List<ListMessageTable> msgCache = cnn.getListMessage();
 												cnn.DelMessageAll();
-												if ((msgCache.Count > 0)) {
-													for (int i = 0; (i < msgCache.Count); i = (i + 1)) {
+												if (msgCache.Count > 0) {
+													for (int i = 0; i < msgCache.Count; i++) {
 														ListMessageTable msg = new ListMessageTable();
 														msg.IdNotifi = msgCache[i].IdNotifi;
 														msg.IsIncoming = msgCache[i].IsIncoming;
@@ -170,13 +180,13 @@ namespace Calvinix {
 										}
 									}
 									else {
-										global::System.Collections.Generic.List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
-										if ((notify.Count == 0)) {
+										List<ListNotiTNTable> notify = cnn.QueryNotifiTN();
+										if (notify.Count == 0) {
 											cnn.addnewList();
-											global::System.Collections.Generic.List<ListMessageTable> msgCache = cnn.getListMessage();
+											List<ListMessageTable> msgCache = cnn.getListMessage();
 											cnn.DelMessageAll();
-											if ((msgCache.Count > 0)) {
-												for (int i = 0; (i < msgCache.Count); i = (i + 1)) {
+											if (msgCache.Count > 0) {
+												for (int i = 0; i < msgCache.Count; i++) {
 													ListMessageTable msg = new ListMessageTable();
 													msg.IdNotifi = msgCache[i].IdNotifi;
 													msg.IsIncoming = msgCache[i].IsIncoming;
@@ -195,14 +205,14 @@ namespace Calvinix {
 								login_button.IsEnabled = true;
 								loginactivity.IsVisible = false;
 								loginactivity.IsRunning = false;
-								global::Microsoft.AppCenter.Analytics.Analytics.TrackEvent(string.Format("Nuevo inicio de sesion: Cuenta: {0} Usuario: {1} ", constant.accountID, constant.userID));
+								Analytics.TrackEvent(string.Format("Nuevo inicio de sesion: Cuenta: {0} Usuario: {1} ", constant.accountID, constant.userID));
 								await client.sendMailSession<setInstaMesaje>(constant.accountID, constant.userID);
-								await client.AlertaPushLogin<setInstaMesaje>(constant.accountID, constant.userID, global::Xamarin.Essentials.DeviceInfo.Model);
-								this.Navigation.InsertPageBefore(new AlertaView(), this);
-								await this.Navigation.PopAsync();
+								await client.AlertaPushLogin<setInstaMesaje>(constant.accountID, constant.userID, DeviceInfo.Model);
+								Navigation.InsertPageBefore(new AlertaView(), this);
+								await Navigation.PopAsync();
 							}
 							else {
-								await this.DisplayAlert("Alerta", "Correo o Contraseña invalida, Porfavor verifique!", "Aceptar");
+								await DisplayAlert("Alerta", "Correo o Contraseña invalida, Porfavor verifique!", "Aceptar");
 								correo_txt.Text = "";
 								login_button.IsEnabled = true;
 								loginactivity.IsVisible = false;
@@ -210,7 +220,7 @@ namespace Calvinix {
 							}
 						}
 						else {
-							await this.DisplayAlert("Alerta", "Correo o Contraseña invalida, Porfavor verifique!", "Aceptar");
+							await DisplayAlert("Alerta", "Correo o Contraseña invalida, Porfavor verifique!", "Aceptar");
 							correo_txt.Text = "";
 							login_button.IsEnabled = true;
 							loginactivity.IsVisible = false;
@@ -220,19 +230,19 @@ namespace Calvinix {
 				}
 			}
 			else {
-				await this.DisplayAlert("Alerta", "Verifique su connecion a internet", "OK");
+				await DisplayAlert("Alerta", "Verifique su connecion a internet", "OK");
 				login_button.IsEnabled = true;
 				loginactivity.IsVisible = false;
 				loginactivity.IsRunning = false;
 			}
 		}
 		
-		private void Onfocus_Correo(object sender, global::Xamarin.Forms.FocusEventArgs e) {
+		private void Onfocus_Correo(object sender, FocusEventArgs e) {
 			correo_txt.Placeholder = "";
 			correo_txt.Focus();
 		}
 		
-		private void OnFocus_password(object sender, global::Xamarin.Forms.FocusEventArgs e) {
+		private void OnFocus_password(object sender, FocusEventArgs e) {
 			password_txt.Placeholder = "";
 			password_txt.Focus();
 		}
@@ -240,21 +250,21 @@ namespace Calvinix {
 		/// <summary>
 		/// toggle password visibility
 		/// </summary>
-		public void ShowPass(object sender, global::System.EventArgs args) {
-			password_txt.IsPassword = !(password_txt.IsPassword);
+		public void ShowPass(object sender, EventArgs args) {
+			password_txt.IsPassword = !password_txt.IsPassword;
 			password_txt.Focus();
 		}
 		
-		private void Help_Clicked_1(object sender, global::System.EventArgs e) {
-			this.DisplayAlert("", "Esta aplicacion, es para uso exclusivo de usuarios de CalviNix. Si no tiene credenciales para entrar, llamar a 0990000000 o enviar un correo a info@soporte.example", "Salir");
+		private void Help_Clicked_1(object sender, EventArgs e) {
+			DisplayAlert("", "Esta aplicacion, es para uso exclusivo de usuarios de CalviNix. Si no tiene credenciales para entrar, llamar a 0990000000 o enviar un correo a info@soporte.example", "Salir");
 		}
 		
-		private async void OnForgotPassword(object sender, global::System.EventArgs e) {
-			await global::Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new global::Calvinix.View.Login.Pass_reset(), true);
+		private async void OnForgotPassword(object sender, EventArgs e) {
+			await PopupNavigation.PushAsync(new Calvinix.View.Login.Pass_reset(), true);
 		}
 		
-		private async void OnSupport(object sender, global::System.EventArgs e) {
-			await global::Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new global::Calvinix.View.OnSupportModal(), true);
+		private async void OnSupport(object sender, EventArgs e) {
+			await PopupNavigation.PushAsync(new Calvinix.View.OnSupportModal(), true);
 		}
 	}
 }
