@@ -138,9 +138,9 @@ namespace Calvinix
 
                     var restClient = new RestClient();
 
-                    delKey ListNotes = await restClient.delKey<delKey>(constant.id);
+                    delKey keyReply = await restClient.delKey<delKey>(constant.id);
 
-                    delKey ListToken = await restClient.delToken<delKey>(constant.token);
+                    delKey tokenReply = await restClient.delToken<delKey>(constant.token);
 
                     // Login is inserted beneath this page and then everything is popped to root,
                     // so Login becomes the only page on the stack.
@@ -152,12 +152,12 @@ namespace Calvinix
             {
                 var restClient = new RestClient();
 
-                tkValue ListNotes = await restClient.tokenValue<tkValue>(constant.token);
+                tkValue tokenCheck = await restClient.tokenValue<tkValue>(constant.token);
 
                 // When the token check returns null, no branch runs and the page stays as it is.
-                if (ListNotes!=null)
+                if (tokenCheck!=null)
                 {
-                    if (ListNotes.msg == "found")
+                    if (tokenCheck.msg == "found")
                     {
                         Device.BeginInvokeOnMainThread(() => {
                             // PopToRootAsync is not awaited here, unlike in the login paths.
@@ -185,9 +185,9 @@ namespace Calvinix
 
                             var restClient2 = new RestClient();
 
-                            delKey ListNotes2 = await restClient2.delKey<delKey>(constant.id);
+                            delKey keyReply = await restClient2.delKey<delKey>(constant.id);
 
-                            delKey ListToken2 = await restClient2.delToken<delKey>(constant.token);
+                            delKey tokenReply = await restClient2.delToken<delKey>(constant.token);
 
                             Navigation.InsertPageBefore(new Login(), this);
                             await Navigation.PopToRootAsync(false);

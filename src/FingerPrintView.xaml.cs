@@ -273,10 +273,10 @@ namespace Calvinix
 
             var restClient = new RestClient();
 
-            tkValue ListNotes = await restClient.tokenValue<tkValue>(constant.token);
-            if (ListNotes!=null)
+            tkValue tokenCheck = await restClient.tokenValue<tkValue>(constant.token);
+            if (tokenCheck!=null)
             {
-                if (ListNotes.msg == "found")
+                if (tokenCheck.msg == "found")
                 {
                     Device.BeginInvokeOnMainThread(() => {
                         Navigation.InsertPageBefore(new Menu(), this);
@@ -333,9 +333,9 @@ namespace Calvinix
 
                         // Reads the shared id and token set at the start of this method; the login
                         // row rewritten above has no ID or Token set.
-                        delKey ListNotes2 = await restClient2.delKey<delKey>(constant.id);
+                        delKey keyReply = await restClient2.delKey<delKey>(constant.id);
 
-                        delKey ListToken2 = await restClient2.delToken<delKey>(constant.token);
+                        delKey tokenReply = await restClient2.delToken<delKey>(constant.token);
 
                         Navigation.InsertPageBefore(new Login(), this);
                         await Navigation.PopToRootAsync(false);
