@@ -17,7 +17,7 @@ namespace Calvinix
         /// These "false" defaults send OnStart to the plain login screen when the tables have no
         /// rows.
         /// </summary>
-        string islogin = "false";
+        string autoLogin = "false";
         string loginpin = "false";
         string loginIn = "false";
         public App()
@@ -26,19 +26,19 @@ namespace Calvinix
             AppCenter.Start("ios={IOS_APP_SECRET};android={ANDROID_APP_SECRET}",
                                typeof(Analytics), typeof(Crashes));
 
-            using (LocalCrudCnn Alerta = new LocalCrudCnn())
+            using (LocalCrudCnn conn = new LocalCrudCnn())
             {
-                List<LoginDataTable> entry = Alerta.QueryLoginData();
-                List<CalviNix.Model.ConfigTable> dt1 = Alerta.QueryConfigTable();
+                List<LoginDataTable> entry = conn.QueryLoginData();
+                List<CalviNix.Model.ConfigTable> configRows = conn.QueryConfigTable();
                 // Only the first row of each table is read.
                 if (entry.Count > 0) { loginIn = entry[0].IsLogin; }
 
-                if (dt1 != null)
+                if (configRows != null)
                 {
-                    if (dt1.Count > 0)
+                    if (configRows.Count > 0)
                     {
-                        islogin = dt1[0].AutoLogin;
-                        loginpin = dt1[0].LoginPin;
+                        autoLogin = configRows[0].AutoLogin;
+                        loginpin = configRows[0].LoginPin;
                     }
                 }
             }
@@ -78,7 +78,7 @@ namespace Calvinix
                 MainPage = new NavigationPage(new PINLogin())
                 { BarBackgroundColor = Color.Black, BarTextColor = Color.White };
             }
-            else if (islogin.Equals("True"))
+            else if (autoLogin.Equals("True"))
             {
                 MainPage = new NavigationPage(new AutoLogin())
                 { BarBackgroundColor = Color.Black, BarTextColor = Color.White };

@@ -111,7 +111,7 @@ namespace Calvinix
 
                                     new RefreshList().addBadges(constant.getDeviceDescription(listNotification.message[i].vehiculo), listNotification.message[i].phoneNumber, listNotification.message[i].viewState);
 
-                                    ListMessageTable listMessageTable1 = new ListMessageTable
+                                    ListMessageTable notify = new ListMessageTable
                                     {
                                         IdNotifi = constant.getDeviceDescription(listNotification.message[i].vehiculo),
                                         MessageText = listNotification.message[i].body,
@@ -124,10 +124,10 @@ namespace Calvinix
 
                                     if (listNotification.message[i].viewState == "0")
                                     {
-                                        new RefreshList().addBadgesTN(listMessageTable1.Type, 1);
+                                        new RefreshList().addBadgesTN(notify.Type, 1);
                                     }
 
-                                    connection.InsertMessageListNotify(listMessageTable1);
+                                    connection.InsertMessageListNotify(notify);
 
                                     //refresh listmessage si el vehiculo que esta chequeando es el mismo que llega la notifi
                                     if (listNotification.message[i].vehiculo.Equals(constant.MessageView))

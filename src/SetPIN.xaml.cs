@@ -23,17 +23,17 @@ namespace Calvinix
         }
         private void agregar_Clicked(object sender, EventArgs e)
         {
-            using (LocalCrudCnn l = new LocalCrudCnn())
+            using (LocalCrudCnn cnn = new LocalCrudCnn())
             {
                 if (origen)
                 {
                     // When origen is true the existing login PIN for the account is removed before
                     // the new PIN is stored.
-                    l.DelLoginPIN("true",constant.accountID);
+                    cnn.DelLoginPIN("true",constant.accountID);
                 }
                 // int.Parse drops leading zeros, so "0123" is stored as 123; the Agregar button is
                 // enabled only while both fields hold the same four characters.
-                l.SetPINConfigTable(int.Parse(EntryPIN.Text),constant.accountID);
+                cnn.SetPINConfigTable(int.Parse(EntryPIN.Text),constant.accountID);
                 ConfigTableModel.PinDefined = true;
                 Navigation.RemovePage(this);
             }
@@ -59,10 +59,10 @@ namespace Calvinix
             }
             else if (e.NewTextValue.Length > 4)
             {
-                string val = RepitPIN.Text;
+                string texto = RepitPIN.Text;
                 // Trims the last character so the field never keeps more than four; setting Text
                 // re-raises TextChanged with the shortened value.
-                RepitPIN.Text = val.Remove(val.Length - 1);
+                RepitPIN.Text = texto.Remove(texto.Length - 1);
             }
             else
             {
@@ -90,8 +90,8 @@ namespace Calvinix
             }
             else if (e.NewTextValue.Length > 4)
             {
-                string val = EntryPIN.Text;
-                EntryPIN.Text = val.Remove(val.Length - 1);
+                string texto = EntryPIN.Text;
+                EntryPIN.Text = texto.Remove(texto.Length - 1);
             }
             else
             {

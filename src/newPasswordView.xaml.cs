@@ -18,14 +18,14 @@ namespace Calvinix
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     RestClient client = new RestClient();
-                    stateNotif work = await client.changePasswordUser<stateNotif>(constant.accountID, constant.userID, constant.pass, NewPassword.Text);
-                    if ((work != null) && work.error.Equals("false"))
+                    stateNotif result = await client.changePasswordUser<stateNotif>(constant.accountID, constant.userID, constant.pass, NewPassword.Text);
+                    if ((result != null) && result.error.Equals("false"))
                     {
                         constant.pass = NewPassword.Text;
 
-                        using (var userDTO = new Interface.LocalCrudCnn())
+                        using (var cnn = new Interface.LocalCrudCnn())
                         {
-                            userDTO.changePassword(constant.userID, NewPassword.Text);
+                            cnn.changePassword(constant.userID, NewPassword.Text);
                         }
 
                         Navigation.RemovePage(this);
