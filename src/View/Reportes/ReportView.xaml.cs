@@ -611,7 +611,7 @@ namespace Calvinix.View.Reportes
                                        lon_apgd = dataEvent[i].GPSPoint_lon;
                                        if (poder)
                                        {
-                                           LL ll = new LL()
+                                           LatLngOnOff coords = new LatLngOnOff()
                                            {
                                                latOn = lat_enc,
                                                latOff = lat_apgd,
@@ -627,7 +627,7 @@ namespace Calvinix.View.Reportes
                                                Km = (parseDouble(odometro_End) - parseDouble(odometro_start)).ToString("0.##"),
                                                TimeCount = finish_engine - init_engine,
                                                Tiempo = (finish_engine - init_engine).ToString(),
-                                               latlng = ll
+                                               latlng = coords
                                            });
 
                                            //Añadiendo trazo al mapa

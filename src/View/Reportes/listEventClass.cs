@@ -13,10 +13,10 @@ namespace Calvinix.View.Reportes
         /// Coordinates are kept as strings, one latitude and longitude pair for the On position and
         /// one for the Off position.
         /// </summary>
-        public LL latlng { get; set; }
+        public LatLngOnOff latlng { get; set; }
         public TimeSpan TimeCount { get; set; }
     }
-    public class LL
+    public class LatLngOnOff
     {
         public string latOn { get; set; }
         public string lngOn { get; set; }
