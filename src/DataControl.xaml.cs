@@ -41,7 +41,7 @@ namespace Calvinix
         /// </summary>
         public static List<DeviceList> DeviceList;
         /// <summary>
-        /// Raw "lat,lng,type" string returned by transport_data() in the map page, or "noData" when
+        /// Raw "lat,lng,radius" string returned by transport_data() in the map page, or "noData" when
         /// nothing was tapped.
         /// </summary>
         public static string almacen_coordenadas;
@@ -150,8 +150,8 @@ namespace Calvinix
         /// </summary>
         async private void Geozona_Selected(object sender, SelectedItemChangedEventArgs e)
         {
-            var Response = (Zone)e.SelectedItem;
-            if (Response != null && Response.geozoneID != null)
+            var selectedZone = (Zone)e.SelectedItem;
+            if (selectedZone != null && selectedZone.geozoneID != null)
             {
                 string action = await DisplayActionSheet("Opciones", "Cancelar", null, "Eliminar");
                 // Only the "Eliminar" choice below acts; cancel and dismissing the sheet fall
@@ -162,7 +162,7 @@ namespace Calvinix
                     {
                         RestClient client = new RestClient();
                         dZone response = await client.deleteZone<dZone>(constant.accountID,
-                            Response.geozoneID);
+                            selectedZone.geozoneID);
                         // The server signals success with msg "delete". Any other reply is ignored
                         // silently.
                         if (response != null && response.msg.Equals("delete"))
@@ -293,7 +293,7 @@ namespace Calvinix
         /// </summary>
         async private void Crear_Geozona(object sender, EventArgs e)
         {
-            var tipo = "";
+            var radio = "";
             var identificador = "";
             var latitud = "";
             var longitud = "";
@@ -352,11 +352,11 @@ namespace Calvinix
 
             if (!String.IsNullOrEmpty(almacen_coordenadas) && almacen_coordenadas != "noData")
             {
-                // Expects at least three comma-separated parts: latitude, longitude, type.
+                // Expects at least three comma-separated parts: latitude, longitude, radius.
                 string[] splitt = almacen_coordenadas.Split(',');
                 latitud = splitt[0];
                 longitud = splitt[1];
-                tipo = splitt[2];
+                radio = splitt[2];
             }
             else
             {
@@ -364,12 +364,12 @@ namespace Calvinix
                 return;
             }
             
-            if ((tipo != "" && latitud != "" && longitud != "" && !String.IsNullOrEmpty(identificador) && geozona_id != ""))
+            if ((radio != "" && latitud != "" && longitud != "" && !String.IsNullOrEmpty(identificador) && geozona_id != ""))
             {
                 RestClient client = new RestClient();
                 CreateZonaApp response = await client.CreateGeozoneApp<CreateZonaApp>(
                     constant.accountID,
-                    tipo,
+                    radio,
                     latitud,
                     longitud,
                     variableSalida,
@@ -396,13 +396,13 @@ namespace Calvinix
 
         private void Asignacion_Selected(object sender, EventArgs e)
         {
-            var aux = item_options.SelectedIndex;
-            if (aux != -1)
+            var index_options = item_options.SelectedIndex;
+            if (index_options != -1)
             {
                 crear_geozona.IsVisible = true;
             }
 
-            if (aux == (hasGroup ? 1 : 0) && !isGroup)
+            if (index_options == (hasGroup ? 1 : 0) && !isGroup)
             {
                 identificador_grupoID = "sinGrupo";
                 item_group.IsVisible = false;
@@ -412,12 +412,12 @@ namespace Calvinix
 
             if (hasGroup && hasVehicle)
             {
-                if (aux == 0)
+                if (index_options == 0)
                 {
                     item_group.IsVisible = true;
                     item_vehicle.IsVisible = false;
                 }
-                else if (aux == 2)
+                else if (index_options == 2)
                 {
                     item_group.IsVisible = false;
                     item_vehicle.IsVisible = true;
@@ -425,7 +425,7 @@ namespace Calvinix
             }
             else if (hasGroup && !hasVehicle)
             {
-                if (aux == 0)
+                if (index_options == 0)
                 {
                     item_group.IsVisible = true;
                     item_vehicle.IsVisible = false;
@@ -433,7 +433,7 @@ namespace Calvinix
             }
             else if (!hasGroup && hasVehicle)
             {
-                if (aux == 1)
+                if (index_options == 1)
                 {
                     item_group.IsVisible = false;
                     item_vehicle.IsVisible = true;
@@ -444,11 +444,11 @@ namespace Calvinix
             // default group as the target.
             if (isGroup && hasVehicle)
             {
-                if (aux == 1)
+                if (index_options == 1)
                 {
                     item_vehicle.IsVisible = true;
                 }
-                else if (aux == 0)
+                else if (index_options == 0)
                 {
                     identificador_grupoID = desc_group;
                 }
@@ -547,11 +547,10 @@ namespace Calvinix
             var response = await client.valueGroupID<string>(constant.accountID, constant.userID);
             if (response != null)
             {
-                var aux = response;
-                if (aux != "")
+                if (response != "")
                 {
-                    desc_group = aux;
-                    identificador_grupoID = aux;
+                    desc_group = response;
+                    identificador_grupoID = response;
                     isGroup = true;
                 }
             }
