@@ -54,17 +54,17 @@ namespace Calvinix.View.Geozonas
             GetGroupList getGroupList = await _restService.getGroup<GetGroupList>(constant.accountID, constant.userID);
             if (getGroupList != null)
             {
-                List<Group> ob = getGroupList.Group;
-                if (ob != null)
+                List<Group> listGroup = getGroupList.Group;
+                if (listGroup != null)
                 {
-                    if (ob.Count > 0)
+                    if (listGroup.Count > 0)
                     {
                         item_options.IsVisible = true;
                         item_options.Items.Insert(1, "Grupo");
                         hasGroup = true;
-                        for (int i = 0; i < ob.Count; i++)
+                        for (int i = 0; i < listGroup.Count; i++)
                         {
-                            item_group.Items.Add(ob[i].name);
+                            item_group.Items.Add(listGroup[i].name);
                         }
                     }
                 }
@@ -132,10 +132,10 @@ namespace Calvinix.View.Geozonas
 
         private async void Crear_Geozona(System.Object sender, EventArgs e)
         {
-            string name = "";
+            string radio = "";
             string identificador = "";
-            string x = "";
-            string y = "";
+            string lat = "";
+            string lng = "";
             identificador = identificador_grupoID;
             string salida = "";
             string llegada = "";
@@ -172,8 +172,8 @@ namespace Calvinix.View.Geozonas
                 llegada = "0";
             }
 
-            // The map page returns the picked spot as one comma-separated string, "x,y,name", for
-            // example "-12.04,-77.03,Zona", or the text "noData" when nothing has been picked.
+            // The map page returns the picked spot as one comma-separated string, "lat,lng,radio", for
+            // example "-12.04,-77.03,200", or the text "noData" when nothing has been picked.
             almacen_coordenadas = await webView.EvaluateJavaScriptAsync("transport_data()");
             if (!string.IsNullOrEmpty(almacen_coordenadas) && almacen_coordenadas != "noData")
             {
@@ -181,9 +181,9 @@ namespace Calvinix.View.Geozonas
                 // least three comma-separated parts.
                 string[] nueva = almacen_coordenadas.Split(',');
 
-                x = nueva[0];
-                y = nueva[1];
-                name = nueva[2];
+                lat = nueva[0];
+                lng = nueva[1];
+                radio = nueva[2];
             }
             else
             {
@@ -192,11 +192,11 @@ namespace Calvinix.View.Geozonas
             }
 
             // If any of these checks fails, the method returns without showing a message.
-            if (name != "" && x != "" && y != "" && !string.IsNullOrEmpty(identificador) && geozona_id != "")
+            if (radio != "" && lat != "" && lng != "" && !string.IsNullOrEmpty(identificador) && geozona_id != "")
             {
                 //Consumimos el servicio para crear la Geozona nueva en el interfaz de usuario.
                 RestClient _restService = new RestClient();
-                CreateZonaApp createZona = await _restService.CreateGeozoneApp<CreateZonaApp>(constant.accountID, name, x, y, salida, llegada, alerta, identificador, geozona_id);
+                CreateZonaApp createZona = await _restService.CreateGeozoneApp<CreateZonaApp>(constant.accountID, radio, lat, lng, salida, llegada, alerta, identificador, geozona_id);
                 if (createZona != null)
                 {
                     // Success is detected only by the word "Agregado" in the reply message. Any
@@ -303,28 +303,28 @@ namespace Calvinix.View.Geozonas
             GetGroupList getGroupList = await _restService.getGroup<GetGroupList>(constant.accountID, constant.userID);
             if (getGroupList != null)
             {
-                List<Group> ob = getGroupList.Group;
-                if (ob != null)
+                List<Group> listGroup = getGroupList.Group;
+                if (listGroup != null)
                 {
-                    if (ob.Count > 1)
+                    if (listGroup.Count > 1)
                     {
-                        for (int i = 0; i < ob.Count; i++)
+                        for (int i = 0; i < listGroup.Count; i++)
                         {
                             if (i == item_grupo_selected)
                             {
                                 // The group's name, not a numeric id, is stored as the assignment
                                 // identifier.
-                                identificador_grupoID = ob[i].name;
+                                identificador_grupoID = listGroup[i].name;
                             }
                         }
                     }
                     else
                     {
-                        for (int i = 0; i < ob.Count; i++)
+                        for (int i = 0; i < listGroup.Count; i++)
                         {
                             if (i == item_grupo_selected)
                             {
-                                identificador_grupoID = ob[i].name;
+                                identificador_grupoID = listGroup[i].name;
                             }
                         }
                     }
