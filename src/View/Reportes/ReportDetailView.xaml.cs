@@ -244,20 +244,20 @@ namespace Calvinix.View.Reportes
         /// Null or empty text counts as 0, so an event with no speed passes a limit of 0. Other
         /// text uses the same separator swap as the coordinates.
         /// </summary>
-        private double parseDouble(string gPSPoint)
+        private double parseDouble(string numberText)
         {
-            if (string.IsNullOrEmpty(gPSPoint))
+            if (string.IsNullOrEmpty(numberText))
             {
                 return 0;
             }
-            string value = gPSPoint;
+            string value = numberText;
             if (CultureDecimalSeparador.Equals("."))
             {
-                value = gPSPoint.Replace(',', '.');
+                value = numberText.Replace(',', '.');
             }
             else
             {
-                value = gPSPoint.Replace('.', ',');
+                value = numberText.Replace('.', ',');
             }
             return double.Parse(value);
         }

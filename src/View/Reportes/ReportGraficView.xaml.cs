@@ -110,19 +110,19 @@ namespace Calvinix.View.Reportes
             graficaOdo.Model = plot;
         }
 
-        private double parseDouble(string gPSPoint)
+        private double parseDouble(string numberText)
         {
             // A null or empty reading counts as 0, so it plots as zero fuel or distance rather
             // than throwing.
-            if (string.IsNullOrEmpty(gPSPoint)) return 0.0;
-            string value=gPSPoint;
+            if (string.IsNullOrEmpty(numberText)) return 0.0;
+            string value=numberText;
             // Whichever of ',' or '.' the reading uses is rewritten to the current culture's
             // separator before double.Parse. Text that still doesn't parse throws.
             if (CultureDecimalSeparador.Equals(".")){
-                value = gPSPoint.Replace(',', '.');
+                value = numberText.Replace(',', '.');
             }else
             {
-                value = gPSPoint.Replace('.', ',');
+                value = numberText.Replace('.', ',');
             }
             return double.Parse(value);
         }
@@ -142,13 +142,13 @@ namespace Calvinix.View.Reportes
 
         public bool Contain(string day)
         {
-            bool vlb = false;
+            bool found = false;
             for (int i = 0; i < listDayCollect.Count; i++)
             {
                 if (listDayCollect[i].day.Equals(day))                
-                    vlb = true;                
+                    found = true;                
             }            
-            return vlb;
+            return found;
         }
         private void CreateArea(List<EventData> data,string Title,string vehiculo, int typo)
         {

@@ -677,22 +677,22 @@ namespace Calvinix.View.Reportes
            });
         }
 
-        private Double parseDouble(string gPSPoint)
+        private Double parseDouble(string numberText)
         {
-            if (string.IsNullOrEmpty(gPSPoint))
+            if (string.IsNullOrEmpty(numberText))
             {
                 return 0;
             }
             else
             {
-                string cifra = gPSPoint;
+                string cifra = numberText;
                 if (CultureDecimalSeparador.Equals("."))
                 {
-                    cifra = gPSPoint.Replace(',', '.');
+                    cifra = numberText.Replace(',', '.');
                 }
                 else
                 {
-                    cifra = gPSPoint.Replace('.', ',');
+                    cifra = numberText.Replace('.', ',');
                 }
                 return double.Parse(cifra);
             }
