@@ -137,7 +137,7 @@ namespace Calvinix.View.Reportes
 
                             Icon = BitmapDescriptorFactory.FromBundle(CalculatePushPin(list[i].Heading, list[i].Speed))
 
-                        }); ;
+                        });
 
 
                         items.Add(new ListPin()
@@ -209,7 +209,7 @@ namespace Calvinix.View.Reportes
                                 Tag = list[i].Index,
                                 Icon = BitmapDescriptorFactory.FromBundle(CalculatePushPin(list[i].Heading, list[i].Speed))
 
-                            }); ;
+                            });
 
 
                             items.Add(new ListPin()

@@ -590,8 +590,7 @@ namespace Calvinix.View.Reportes
                                string lon_apgd = "0.0";
                                TimeSpan time_acumulated = TimeSpan.Parse("00:00:00");
                                double km_accumulated = 0;
-                               for (
-                                   int i = 0; i < dataEvent.Count; i++)
+                               for (int i = 0; i < dataEvent.Count; i++)
                                {
 
                                    if (dataEvent[i].StatusCode_desc.Equals(EngineON))
