@@ -590,8 +590,7 @@ namespace Calvinix.View.Reportes
                                string lon_apgd = "0.0";
                                TimeSpan time_acumulated = TimeSpan.Parse("00:00:00");
                                double km_accumulated = 0;
-                               for (
-                                   int i = 0; i < dataEvent.Count; i++)
+                               for (int i = 0; i < dataEvent.Count; i++)
                                {
 
                                    if (dataEvent[i].StatusCode_desc.Equals(EngineON))
@@ -611,7 +610,7 @@ namespace Calvinix.View.Reportes
                                        lon_apgd = dataEvent[i].GPSPoint_lon;
                                        if (poder)
                                        {
-                                           LL ll = new LL()
+                                           LatLngOnOff coords = new LatLngOnOff()
                                            {
                                                latOn = lat_enc,
                                                latOff = lat_apgd,
@@ -627,7 +626,7 @@ namespace Calvinix.View.Reportes
                                                Km = (parseDouble(odometro_End) - parseDouble(odometro_start)).ToString("0.##"),
                                                TimeCount = finish_engine - init_engine,
                                                Tiempo = (finish_engine - init_engine).ToString(),
-                                               latlng = ll
+                                               latlng = coords
                                            });
 
                                            //Añadiendo trazo al mapa
@@ -677,22 +676,22 @@ namespace Calvinix.View.Reportes
            });
         }
 
-        private Double parseDouble(string gPSPoint)
+        private Double parseDouble(string numberText)
         {
-            if (string.IsNullOrEmpty(gPSPoint))
+            if (string.IsNullOrEmpty(numberText))
             {
                 return 0;
             }
             else
             {
-                string cifra = gPSPoint;
+                string cifra = numberText;
                 if (CultureDecimalSeparador.Equals("."))
                 {
-                    cifra = gPSPoint.Replace(',', '.');
+                    cifra = numberText.Replace(',', '.');
                 }
                 else
                 {
-                    cifra = gPSPoint.Replace('.', ',');
+                    cifra = numberText.Replace('.', ',');
                 }
                 return double.Parse(cifra);
             }
