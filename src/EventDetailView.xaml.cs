@@ -185,11 +185,11 @@ namespace Calvinix
             if (tipo == 0)
             {
                 var list = EventDetails.EDM;
+                double maxSpeed = double.TryParse((VelMax.Text ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double typed) ? typed : 50;
 
                 for (int i = 0; i < list.Count(); i++)
                 {
                     double speed = double.Parse(list[i].Speed, CultureInfo.InvariantCulture);
-                    double maxSpeed = double.TryParse((VelMax.Text ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double typed) ? typed : 50;
                     if (speed > maxSpeed)
                     {
                         filtered.Add(list[i]);
